@@ -1,0 +1,133 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class LevelSelector : MonoBehaviour {
+	public GameLevelManager gameLevelManager;
+	public LevelMenu levelMenu;
+	public Texture2D texLevelBg;
+	public Texture2D texLevelLabel;
+	public Texture2D texLevelLock;
+	public Texture2D texLevelSurvival;
+	public Texture2D[] texStar;
+	public Texture2D[] texDigit;
+	[NonSerialized]
+	public Texture2D[] texLevelThumb;
+	
+	private bool visible;
+	private ScrollMenuLayout layout;
+	private LevelPanel[] levels;
+	private float @is;
+	private GameDifficulty diff;
+	private Timer timer;
+	
+	public LevelSelector() {
+		visible = true;
+	}
+
+	public void SetVisible(bool visible) {
+		this.visible = visible;
+		layout.enabled = visible;
+	}
+	
+	public void SetDifficulty(GameDifficulty diff, int level, bool anim) {
+		this.diff = diff;
+		
+		UnityScript.Lang.Array all = gameLevelManager.GetGameLevel();
+		int max = (all[(int)diff] as UnityScript.Lang.Array).length;
+		layout.SetItemCount(max);
+		int i;
+		for (i=0; i<levels.Length; i++) {
+			if (i < max) {
+				GameLevelInfo lvInfo = (all[(int)diff] as UnityScript.Lang.Array)[i] as GameLevelInfo;
+				levels[i].SetVisible(true);
+				levels[i].SetLevelInfo(diff!=GameDifficulty.Survival ? i : -1, lvInfo.status, lvInfo.achieveStar, lvInfo.bestScore);
+			} else
+				levels[i].SetVisible(false);
+		}
+
+		layout.SetCurSel(level, anim);
+	}
+	
+	public void Awake() {
+		@is = (Utils.GetScreenResProfile() != GameConstants.KScreenRes320480 ? 1f : 0.67f);
+		layout = GetComponent(typeof(ScrollMenuLayout)) as ScrollMenuLayout;
+		timer = GetComponent(typeof(Timer)) as Timer;
+		
+		texLevelThumb = new Texture2D[GameConstants.KMaxLevel];
+		
+		levels = new LevelPanel[GameConstants.KMaxLevel];
+		int i;
+		for (i=0; i<levels.Length; i++) {
+			levels[i] = new LevelPanel(this, @is);
+		}
+		layout.Init(new Rect(0, Screen.height*0.39f - texLevelBg.height*0.5f*@is, Screen.width, texLevelBg.height*@is), true, levels.Length, 400*@is, 0.7f, true);
+	}
+
+	public void Start() {
+		timer.AddTimer(TimerId.KLazyLoadDelay, 1.0f);
+	}
+	
+	public void Update() {
+		if (!visible)
+			return;
+		foreach (LevelPanel l in levels)
+			l.Animate();
+	}
+	
+	public void OnGUI() {
+		if (!visible)
+			return;
+
+		foreach (LevelPanel l in levels)
+			l.Draw();
+	}
+
+	public void ScrollMenuLayout_OnSelClicked(object args) {
+		Vector2 pos = (Vector2)args;
+		int sel = layout.GetCurSel();
+		if (levels[sel].GetHitRect().Contains(pos)) {
+			UnityScript.Lang.Array all = gameLevelManager.GetGameLevel();
+			GameLevelInfo lvInfo = (GameLevelInfo)(all[(int)diff] as UnityScript.Lang.Array)[sel];
+			if (lvInfo.status != GameLevelStatus.Locked) {
+				levels[sel].Click();
+				levelMenu.GotoMatch(lvInfo);
+				Utils.PlaySfx("click", 1f);
+			} else {
+				levels[sel].Shake();
+			}
+		}
+	}
+	
+	public void ScrollMenuLayout_OnSelChanged() {
+	}
+
+	public void ScrollMenuLayout_OnLayoutUpdate(object args) {
+		ScrollMenuLayoutItem[] layout = (ScrollMenuLayoutItem[])args;
+		int i;
+		for (i=0; i<layout.Length; i++) {
+			levels[i].SetPos(layout[i].GetPos());
+			levels[i].SetScale(layout[i].GetScale());
+		}
+	}
+
+	public void OnTimer(TimerId id) {
+		if (id == TimerId.KLazyLoadDelay) {
+			UnityScript.Lang.Array all = gameLevelManager.GetGameLevel();
+			UnityScript.Lang.Array all0 = all[0] as UnityScript.Lang.Array;
+			UnityScript.Lang.Array all1 = all[1] as UnityScript.Lang.Array;
+			UnityScript.Lang.Array all2 = all[2] as UnityScript.Lang.Array;
+			int i;
+			for (i=0; i<texLevelThumb.Length; i++) {
+				if (texLevelThumb[i] == null) {
+					GameLevelInfo lvInfo2 = (GameLevelInfo)all0[Mathf.Min(all0.length-1, i)];
+					GameLevelInfo lvInfo4 = (GameLevelInfo)all1[Mathf.Min(all1.length-1, i)];
+					GameLevelInfo lvInfo6 = (GameLevelInfo)all2[Mathf.Min(all2.length-1, i)];
+					if (lvInfo2.status != GameLevelStatus.Locked || lvInfo4.status != GameLevelStatus.Locked ||
+						lvInfo6.status != GameLevelStatus.Locked)
+						texLevelThumb[i] = Resources.Load("Level Menu/thumb"+(i+1)) as Texture2D;
+				}
+			}
+		}
+	}
+}
