@@ -277,3 +277,31 @@ public class CircularMenuLayout : MonoBehaviour
 		return angle;
 	}
 }
+
+[Serializable]
+public class CircularMenuLayoutItem
+{
+	private Vector2 pos = new Vector2();
+
+	private float degree = 0;
+
+	public virtual void SetDegree(float degree)
+	{
+		this.degree = degree;
+	}
+
+	public virtual float GetDegree()
+	{
+		return degree;
+	}
+
+	public virtual void SetPos(Vector2 pos)
+	{
+		this.pos = pos;
+	}
+
+	public virtual Vector2 GetPos()
+	{
+		return pos;
+	}
+}

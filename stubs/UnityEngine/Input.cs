@@ -1,0 +1,84 @@
+// Stand-in for the Unity engine's device side: Input (fed by the host), Screen, and their enums.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Menu = 319, Mouse0 = 323, Mouse1 = 324
+	}
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+
+	public struct Touch
+	{
+		public int fingerId;
+		public Vector2 position;
+		public TouchPhase phase;
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1024;
+		public static int height { get; set; } = 768;
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+	}
+
+	// The host sets what is held; each Step turns the change since the last frame into Down/Up edges.
+	public static class Input
+	{
+		static readonly Dictionary<string, bool> held = new Dictionary<string, bool>(), last = new Dictionary<string, bool>();
+		static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+
+		public static Vector3 mousePosition { get; private set; }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static int touchCount { get { return 0; } }
+		public static DeviceOrientation deviceOrientation { get; set; }
+
+		// host: position with y up from the bottom; held is the left button
+		public static void SetMouse(Vector3 position, bool held) { mousePosition = position; Input.held["mouse0"] = held; }
+		public static void SetKey(KeyCode key, bool held) { Input.held["key:" + key] = held; }
+		public static void SetButton(string name, bool held) { Input.held["button:" + name] = held; }
+		public static void SetAxis(string name, float value) { axes[name] = value; }
+
+		public static bool GetMouseButton(int button) { return Held("mouse" + button); }
+		public static bool GetMouseButtonDown(int button) { return down.Contains("mouse" + button); }
+		public static bool GetMouseButtonUp(int button) { return up.Contains("mouse" + button); }
+		public static bool GetKey(KeyCode key) { return Held("key:" + key); }
+		public static bool GetKeyDown(KeyCode key) { return down.Contains("key:" + key); }
+		public static bool GetKeyUp(KeyCode key) { return up.Contains("key:" + key); }
+		public static bool GetButton(string name) { return Held("button:" + name); }
+		public static bool GetButtonDown(string name) { return down.Contains("button:" + name); }
+		public static bool GetButtonUp(string name) { return up.Contains("button:" + name); }
+		public static float GetAxis(string name) { return GetAxisRaw(name); }
+		public static float GetAxisRaw(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
+
+		static bool Held(string id) { bool v; return held.TryGetValue(id, out v) && v; }
+
+		internal static void NextFrame()
+		{
+			down.Clear();
+			up.Clear();
+			foreach (KeyValuePair<string, bool> p in held)
+			{
+				bool before;
+				last.TryGetValue(p.Key, out before);
+				if (p.Value && !before) down.Add(p.Key);
+				if (!p.Value && before) up.Add(p.Key);
+			}
+			last.Clear();
+			foreach (KeyValuePair<string, bool> p in held) last[p.Key] = p.Value;
+		}
+
+		internal static void Reset()
+		{
+			held.Clear(); last.Clear(); down.Clear(); up.Clear(); axes.Clear();
+			mousePosition = Vector3.zero;
+			deviceOrientation = DeviceOrientation.Unknown;
+		}
+	}
+}

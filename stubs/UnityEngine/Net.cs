@@ -1,0 +1,33 @@
+// Stand-in for the Unity engine's WWW: a real HTTP GET through HttpClient (which honours http_proxy).
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWW
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		readonly Task<string> request;
+		string failure;
+
+		// the request starts at once; a coroutine that yields this object waits until it is done
+		public WWW(string url)
+		{
+			this.url = url;
+			request = Get(url);
+		}
+		async Task<string> Get(string address)
+		{
+			try { return await client.GetStringAsync(address).ConfigureAwait(false); }
+			catch (Exception e) { failure = e.Message; return ""; }
+		}
+		public string url { get; private set; }
+		public bool isDone { get { return request.IsCompleted; } }
+		// the reply's body; "" while not done or when the request failed
+		public string text { get { return request.IsCompleted ? request.Result : ""; } }
+		public string error { get { return request.IsCompleted ? failure : null; } }
+		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+	}
+}
