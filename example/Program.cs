@@ -1,5 +1,6 @@
-// The start: `dotnet run --project example -- [--size WxH] [--data DIR] [--scene NAME]` opens a scene (Home by
-// default) on the engine stand-in and reads commands from standard input, one a line, until `quit` or the end:
+// The start: `dotnet run --project example -- [--size WxH] [--data DIR] [--scene NAME] [--fast]` opens a scene
+// (Home by default) on the engine stand-in and runs frames of 1/30 s, no faster than the wall clock (--fast: as
+// fast as it can); it reads commands from standard input, one a line, until `quit` or the end:
 //   click X Y | drag X1 Y1 X2 Y2 [SECONDS] | press KEY | hold KEY | release KEY | wait SECONDS | yes | no | show | quit
 // (X Y in GUI pixels from the top left; KEY: escape, space, shift, left, right). Lines the stand-ins write
 // (music, sfx, log, dialog, banner) and `show` go to standard output.
@@ -8,20 +9,25 @@ using System.IO;
 using UnityEngine;
 
 public static class Program {
+	const string Usage = "usage: Example [--size WxH] [--data DIR] [--scene Home|Stage|Level|Game|Option] [--fast]";
+
 	public static int Main(string[] args) {
 		int width = 1024, height = 768;
 		string data = Path.Combine(Directory.GetCurrentDirectory(), "data");
 		string scene = "Home";
-		for (int i = 0; i + 1 < args.Length; i += 2) {
-			if (args[i] == "--size") {
-				string[] wh = args[i + 1].ToLowerInvariant().Split('x');
-				width = int.Parse(wh[0]);
-				height = int.Parse(wh[1]);
+		Startup.RealTime = true;
+		for (int i = 0; i < args.Length; i++) {
+			if (args[i] == "--fast") {
+				Startup.RealTime = false;
+				continue;
 			}
-			else if (args[i] == "--data") data = args[i + 1];
-			else if (args[i] == "--scene") scene = args[i + 1];
+			string value = i + 1 < args.Length ? args[++i] : "";
+			string[] wh = value.ToLowerInvariant().Split('x');
+			if (args[i - 1] == "--size" && wh.Length == 2 && int.TryParse(wh[0], out width) && int.TryParse(wh[1], out height)) continue;
+			if (args[i - 1] == "--data" && value.Length > 0) data = value;
+			else if (args[i - 1] == "--scene" && value.Length > 0) scene = value;
 			else {
-				Console.Error.WriteLine("usage: Example [--size WxH] [--data DIR] [--scene Home|Stage|Level|Game|Option]");
+				Console.Error.WriteLine(Usage);
 				return 2;
 			}
 		}

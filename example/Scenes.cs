@@ -439,7 +439,7 @@ public static class Scenes {
 
 	// ---- helpers ----
 
-	public static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default(Vector3)) {
+	static GameObject Obj(string name, Transform parent = null, Vector3 localPos = default(Vector3)) {
 		GameObject go = new GameObject(name);
 		if (parent != null) go.transform.parent = parent;
 		go.transform.localPosition = localPos;

@@ -2,14 +2,21 @@
 // input for the frames it takes; `show` lists what the last frame drew and where the planes and the chicken are.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 public static class Startup {
 	public const float Step = 1f / 30f;
 
-	static Vector3 mouse;
+	// When set, a frame never runs ahead of the wall clock (as on a device), so replies from the network
+	// (the start-up ad check) arrive during the waits; the program sets it, the tests may.
+	public static bool RealTime;
+
+	static readonly Stopwatch clock = Stopwatch.StartNew();
+	static double nextFrame;
 
 	// Fresh world: screen size, save folder, the scenes and their resources registered.
 	public static void Init(int width, int height, string dataDir) {
@@ -22,7 +29,6 @@ public static class Startup {
 		dataDir = Path.GetFullPath(dataDir);
 		Directory.CreateDirectory(dataDir);
 		Application.persistentDataPath = dataDir;
-		mouse = Vector3.zero;
 		Scenes.Register();
 	}
 
@@ -33,6 +39,11 @@ public static class Startup {
 	}
 
 	public static void Frame() {
+		if (RealTime) {
+			double now = clock.Elapsed.TotalSeconds;
+			if (now < nextFrame) Thread.Sleep(TimeSpan.FromSeconds(nextFrame - now));
+			nextFrame = Math.Max(now, nextFrame) + Step;
+		}
 		Engine.Step(Step);
 	}
 
@@ -104,8 +115,7 @@ public static class Startup {
 
 	// GUI coordinates (y down from the top) to the engine's mouse (y up from the bottom).
 	static void Mouse(float x, float y, bool held) {
-		mouse = new Vector3(x, Screen.height - y, 0);
-		Input.SetMouse(mouse, held);
+		Input.SetMouse(new Vector3(x, Screen.height - y, 0), held);
 	}
 
 	static void Key(string key, bool held) {
@@ -131,10 +141,10 @@ public static class Startup {
 		return v;
 	}
 
-	// What the last frame shows:
+	// What the last frame shows (no frame runs):
 	//   scene <name>
 	//   gui <texture> <x> <y> <w> <h> alpha <a>                      each GUI texture drawn, in draw order
-	//   plane <path> id <id> hit <x> <y> <w> <h> tex <texture>       each active AnimPlane
+	//   plane <path> id <id> hit <x> <y> <w> <h> tex <texture> alpha <a> visible <bool>   each active AnimPlane
 	//   chicken <x> <y> status <CharacterStatus> score <n> game <Status> grounded <bool> dress <n>   (Game scene)
 	//   level <difficulty> <level> target <score> best <score>                                       (Game scene)
 	public static List<string> Show() {
@@ -144,11 +154,12 @@ public static class Startup {
 			foreach (GUI.DrawCall call in GUI.lastFrame)
 				lines.Add("gui " + TexName(call.texture) + " " + RectText(call.rect) + " alpha " + F(call.color.a));
 		foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(AnimPlane))) {
-			AnimPlane plane = o as AnimPlane;
-			if (plane == null || !plane.gameObject.active) continue;
-			Renderer r = plane.gameObject.renderer;
+			AnimPlane plane = (AnimPlane)o;
+			Renderer r = plane.renderer;
+			Material m = r != null ? r.sharedMaterial : null;
 			lines.Add("plane " + PathOf(plane.transform) + " id " + plane.GetId() + " hit " + RectText(plane.GetHitRect())
-				+ " tex " + TexName(r != null && r.material != null ? r.material.mainTexture : null));
+				+ " tex " + TexName(m != null ? m.mainTexture : null) + " alpha " + F(m != null ? m.color.a : 1)
+				+ " visible " + (r != null && r.enabled ? "true" : "false"));
 		}
 		GameLogic logic = UnityEngine.Object.FindObjectOfType(typeof(GameLogic)) as GameLogic;
 		if (logic != null) {

@@ -8,7 +8,6 @@ namespace UnityEngine
 {
 	public class WWW
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly Task<string> request;
 		string failure;
 
@@ -20,7 +19,8 @@ namespace UnityEngine
 		}
 		async Task<string> Get(string address)
 		{
-			try { return await client.GetStringAsync(address).ConfigureAwait(false); }
+			// a client per request, so each request takes the proxy setting in force when it starts
+			try { using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) }) return await client.GetStringAsync(address).ConfigureAwait(false); }
 			catch (Exception e) { failure = e.Message; return ""; }
 		}
 		public string url { get; private set; }

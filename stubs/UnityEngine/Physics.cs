@@ -48,7 +48,8 @@ namespace UnityEngine
 			Vector3 from = transform.position, to = from + motion;
 			float foot = center.y - height / 2;
 			float x0 = from.x + center.x, y0 = from.y + foot, x1 = to.x + center.x, y1 = to.y + foot;
-			float best = float.NegativeInfinity;
+			// a step up of the ground under a moving foot (a joint after a slope or a bridge) still counts as on it
+			float tolerance = 0.05f + Mathf.Abs(x1 - x0) * 1.5f, best = float.NegativeInfinity;
 			foreach (BoxCollider box in Others(false))
 			{
 				Vector3 c = box.center, s = box.size;
@@ -59,7 +60,7 @@ namespace UnityEngine
 				float slope = (b.y - a.y) / (b.x - a.x);
 				// the line at the old x, taken within the segment so that joined segments carry the foot across
 				float before = a.y + slope * (Mathf.Clamp(x0, a.x, b.x) - a.x), after = a.y + slope * (x1 - a.x);
-				if (y0 >= before - 0.05f && y1 <= after && after > best) best = after;
+				if (y0 >= before - tolerance && y1 <= after && after > best) best = after;
 			}
 			isGrounded = best > float.NegativeInfinity;
 			if (isGrounded) to.y += best - y1;
