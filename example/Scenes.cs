@@ -66,7 +66,6 @@ public static class Scenes {
 		Plane("Option", planes, new Vector3(4, -4, 0), Tex("home-option", 200, 100));
 		GameObject menu = Menu("Home Menu");
 		HomeMenu home = Add<HomeMenu>(menu);
-		home.gameLevelManager = levels;
 		home.gameSettingManager = settings;
 		home.screenEffect = effect;
 		Add<AdManager>(menu);

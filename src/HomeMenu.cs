@@ -5,7 +5,6 @@ using UnityEngine;
 // The first scene: Play opens the Stage menu, Option the Options; Escape quits.
 [Serializable]
 public class HomeMenu : MonoBehaviour {
-	public GameLevelManager gameLevelManager;
 	public GameSettingManager gameSettingManager;
 	public ScreenEffect screenEffect;
 	
