@@ -31,7 +31,7 @@ public class Play {
 		Startup.Init(1024, 768, data);
 		UnityEngine.Random.seed = 3;
 		Engine.Output = lines.Add;
-		Startup.Open(scene);
+		if (scene != null) Startup.Open(scene);
 	}
 
 	public string Scene { get { return Engine.currentSceneName; } }
