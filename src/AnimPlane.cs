@@ -113,7 +113,7 @@ public class AnimPlane : MonoBehaviour {
 	public virtual void Rotate(int axis, float from, float to, float duration, int ease, float param, WrapMode wrap) {
 		Init();
 		rotateAxis = axis;
-		rotate.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param), wrap);
+		rotate.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param));
 		SetRotation(axis, from);
 		ApplyRotation();
 	}
@@ -121,19 +121,19 @@ public class AnimPlane : MonoBehaviour {
 	// Centres in the plane's local x-y.
 	public virtual void Move(Vector2 from, Vector2 to, float duration, int ease, Vector2 param, WrapMode wrap) {
 		Init();
-		move.Start(from, to, duration, ease, param, wrap);
+		move.Start(from, to, duration, ease, param);
 		ApplyPosition(shakeTick >= 0 && shakeType != PlaneAnimShakeType.Circular);
 	}
 	
 	public virtual void Fade(float from, float to, float duration, int ease, float param, WrapMode wrap) {
 		Init();
-		fade.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param), wrap);
+		fade.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param));
 		ApplyAlpha(from);
 	}
 	
 	public virtual void Zoom(float from, float to, float duration, int ease, float param, WrapMode wrap) {
 		Init();
-		zoom.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param), wrap);
+		zoom.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param));
 		ApplyScale();
 	}
 	

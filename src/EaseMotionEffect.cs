@@ -34,8 +34,8 @@ public static class EaseMotionEffect {
 	}
 	
 	// One animated value, a number in x or a point, running from 'from' to 'to' over 'duration'
-	// seconds. Loop and PingPong repeat; every other wrap mode ends holding the final value until
-	// Stop. A struct, so that a copied component gets its own.
+	// seconds, then holding the final value until Stop (the scripts' wrap modes, ClampForever and
+	// Default, both end so). A struct, so that a copied component gets its own.
 	[Serializable]
 	public struct Tween {
 		public Vector2 value;
@@ -45,17 +45,15 @@ public static class EaseMotionEffect {
 		private float tick;
 		private float duration;
 		private int ease;
-		private WrapMode wrap;
 		private bool running;
 		private bool active;
 		
-		public void Start(Vector2 from, Vector2 to, float duration, int ease, Vector2 param, WrapMode wrap) {
+		public void Start(Vector2 from, Vector2 to, float duration, int ease, Vector2 param) {
 			this.from = from;
 			this.to = to;
 			this.duration = duration;
 			this.ease = ease;
 			this.param = param;
-			this.wrap = wrap;
 			tick = 0;
 			value = from;
 			running = true;
@@ -66,14 +64,7 @@ public static class EaseMotionEffect {
 			if (!running) return;
 			tick += deltaTime;
 			float ratio = duration > 0 ? tick / duration : 1;
-			if (wrap == WrapMode.Loop) {
-				ratio -= Mathf.Floor(ratio);
-			}
-			else if (wrap == WrapMode.PingPong) {
-				ratio -= Mathf.Floor(ratio / 2) * 2;
-				if (ratio > 1) ratio = 2 - ratio;
-			}
-			else if (ratio >= 1) {
+			if (ratio >= 1) {
 				ratio = 1;
 				running = false;
 			}

@@ -148,14 +148,14 @@ public class TextureLayer {
 	}
 	
 	public virtual void Fade(float from, float to, float duration, int ease, float param, WrapMode wrap) {
-		fade.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param), wrap);
+		fade.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param));
 	}
 	
 	public virtual void Zoom(float from, float to, float duration, int ease, float param, WrapMode wrap) {
-		zoom.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param), wrap);
+		zoom.Start(new Vector2(from, 0), new Vector2(to, 0), duration, ease, new Vector2(param, param));
 	}
 	
 	public virtual void Move(Vector2 fromCenter, Vector2 toCenter, float duration, int ease, Vector2 param, WrapMode wrap) {
-		move.Start(fromCenter, toCenter, duration, ease, param, wrap);
+		move.Start(fromCenter, toCenter, duration, ease, param);
 	}
 }

@@ -95,6 +95,7 @@ public class JobTests {
 	[Fact]
 	public void GameMenuHelpDressesAndRun() {
 		var play = new Play("Game");
+		Assert.Contains("banner: show", play.lines);
 		Assert.Single(play.Gui("Tutorial/normal"));
 		play.ClickGui("i-know");
 		Assert.Empty(play.Gui("Tutorial/normal"));
@@ -108,6 +109,7 @@ public class JobTests {
 
 		play.Run();
 		Assert.Equal(Status.Start, play.Logic.GetStatus());
+		Assert.Equal("banner: hide", play.lines.Last(l => l.StartsWith("banner")));
 
 		Engine.LoadScene(GameConstants.KScreenGame);
 		play.Wait(0.1f);

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public AudioClip() { }
-		public AudioClip(string name) { this.name = name; }
 	}
 
 	public class AudioSource : Behaviour
@@ -12,11 +11,9 @@ namespace UnityEngine
 		[System.NonSerialized] bool playing;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
-		public bool loop { get; set; }
 		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = true; Engine.Write("music: play " + ClipName(clip)); }
 		public void Stop() { playing = false; Engine.Write("music: stop " + ClipName(clip)); }
-		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1); }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { Engine.Write("sfx: " + ClipName(clip)); }
 		static string ClipName(AudioClip c) { return c == null ? "none" : c.name; }
 	}

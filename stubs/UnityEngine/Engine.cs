@@ -11,7 +11,6 @@ namespace UnityEngine
 	public static class Engine
 	{
 		public static Action<string> Output = Console.WriteLine;
-		public static int currentScene = -1;
 		public static string currentSceneName;
 		public static bool quitRequested;
 
@@ -38,7 +37,6 @@ namespace UnityEngine
 			all.RemoveAll(g => g.destroyed);
 			pendingDestroy.Clear();
 			coroutines.RemoveAll(c => c.owner.destroyed);
-			currentScene = index;
 			currentSceneName = scenes[index].Key;
 			building = true;
 			try { scenes[index].Value(); }
@@ -54,7 +52,6 @@ namespace UnityEngine
 			time += deltaTime;
 			Time.time = (float)time;
 			Time.deltaTime = deltaTime;
-			Time.frameCount = frame;
 			Input.NextFrame();
 			for (int pass = 0; pass < 8; pass++)
 			{
@@ -100,14 +97,12 @@ namespace UnityEngine
 			scenes.Clear();
 			pendingLoad = -1;
 			pendingOperation = null;
-			currentScene = -1;
 			currentSceneName = null;
 			quitRequested = false;
 			building = false;
 			frame = 0;
 			time = 0;
 			Time.time = Time.deltaTime = 0;
-			Time.frameCount = 0;
 			Resources.assets.Clear();
 			Input.Reset();
 			GUI.lastFrame = new List<GUI.DrawCall>();
@@ -390,18 +385,15 @@ namespace UnityEngine
 	{
 		internal bool done;
 		public bool isDone { get { return done; } }
-		public float progress { get { return done ? 1 : 0; } }
 	}
 
 	public static class Time
 	{
 		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static int frameCount { get; internal set; }
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -413,8 +405,6 @@ namespace UnityEngine
 			get { Directory.CreateDirectory(dataPath); return dataPath; }
 			set { dataPath = value; }
 		}
-		public static int loadedLevel { get { return Engine.currentScene; } }
-		public static string loadedLevelName { get { return Engine.currentSceneName; } }
 		// the load happens at the end of the frame
 		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLoad(index); }
 		public static void Quit() { Engine.quitRequested = true; }
@@ -423,8 +413,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Write("log: " + (message == null ? "Null" : message.ToString())); }
-		public static void LogWarning(object message) { Log(message); }
-		public static void LogError(object message) { Log(message); }
 	}
 
 	public static class Resources
@@ -432,6 +420,5 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 		public static void Register(string path, Object asset) { assets[path] = asset; }
 		public static Object Load(string path) { Object o; return assets.TryGetValue(path, out o) ? o : null; }
-		public static Object Load(string path, Type type) { Object o = Load(path); return o != null && type.IsInstanceOfType(o) ? o : null; }
 	}
 }

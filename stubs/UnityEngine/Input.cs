@@ -5,17 +5,14 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-		RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Menu = 319, Mouse0 = 323, Mouse1 = 324
+		Escape = 27, Space = 32, LeftShift = 304
 	}
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
-	public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, Landscape = 3, LandscapeRight = 4, AutoRotation = 5 }
+	public enum TouchPhase { Ended = 3, Canceled = 4 }
+	public enum DeviceOrientation { Unknown = 0, LandscapeLeft = 3, LandscapeRight = 4 }
+	public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
@@ -36,7 +33,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get; private set; }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static int touchCount { get { return 0; } }
 		public static DeviceOrientation deviceOrientation { get; set; }
 
 		// host: position with y up from the bottom; held is the left button
@@ -50,11 +46,8 @@ namespace UnityEngine
 		public static bool GetMouseButtonUp(int button) { return up.Contains("mouse" + button); }
 		public static bool GetKey(KeyCode key) { return Held("key:" + key); }
 		public static bool GetKeyDown(KeyCode key) { return down.Contains("key:" + key); }
-		public static bool GetKeyUp(KeyCode key) { return up.Contains("key:" + key); }
 		public static bool GetButton(string name) { return Held("button:" + name); }
 		public static bool GetButtonDown(string name) { return down.Contains("button:" + name); }
-		public static bool GetButtonUp(string name) { return up.Contains("button:" + name); }
-		public static float GetAxis(string name) { return GetAxisRaw(name); }
 		public static float GetAxisRaw(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
 
 		static bool Held(string id) { bool v; return held.TryGetValue(id, out v) && v; }

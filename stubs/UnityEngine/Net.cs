@@ -9,25 +9,21 @@ namespace UnityEngine
 	public class WWW
 	{
 		readonly Task<string> request;
-		string failure;
 
 		// the request starts at once; a coroutine that yields this object waits until it is done
 		public WWW(string url)
 		{
-			this.url = url;
 			request = Get(url);
 		}
 		async Task<string> Get(string address)
 		{
 			// a client per request, so each request takes the proxy setting in force when it starts
 			try { using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) }) return await client.GetStringAsync(address).ConfigureAwait(false); }
-			catch (Exception e) { failure = e.Message; return ""; }
+			catch (Exception) { return ""; }
 		}
-		public string url { get; private set; }
 		public bool isDone { get { return request.IsCompleted; } }
 		// the reply's body; "" while not done or when the request failed
 		public string text { get { return request.IsCompleted ? request.Result : ""; } }
-		public string error { get { return request.IsCompleted ? failure : null; } }
 		public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
 	}
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	[Flags]
-	public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+	public enum CollisionFlags { None = 0, CollidedAbove = 2, CollidedBelow = 4 }
 
 	public class Collider : Component
 	{

@@ -1,17 +1,15 @@
 // Stand-in for the Unity engine's rendering side (textures, materials, renderers, cameras, GUI, gizmos, particles, legacy animation); it draws nothing.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, ClampForever = 8 }
 
 	public class Texture : Object
 	{
 		int w, h;
-		public Texture() { }
 		internal Texture(int width, int height) { w = width; h = height; }
 		public int width { get { return w; } }
 		public int height { get { return h; } }
@@ -30,13 +28,9 @@ namespace UnityEngine
 			name = source.name;
 			mainTexture = source.mainTexture;
 			color = source.color;
-			mainTextureScale = source.mainTextureScale;
-			mainTextureOffset = source.mainTextureOffset;
 		}
 		public Texture mainTexture { get; set; }
 		public Color color { get; set; } = Color.white;
-		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public Vector2 mainTextureOffset { get; set; }
 	}
 
 	public class Renderer : Component
@@ -57,8 +51,6 @@ namespace UnityEngine
 			set { shared = value; instanced = true; }
 		}
 	}
-
-	public class MeshRenderer : Renderer { }
 
 	public class ParticleEmitter : Component
 	{
@@ -123,55 +115,40 @@ namespace UnityEngine
 	{
 		public static Color color;
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawIcon(Vector3 center, string name) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 	}
 
 	// the legacy clip player: it keeps which named states play; it has no clips, so states play until stopped
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		public WrapMode wrapMode { get; set; }
 		public AnimationState this[string name]
 		{
 			get
 			{
 				AnimationState s;
-				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState(name);
+				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState();
 				return s;
 			}
 		}
-		public bool isPlaying { get { foreach (AnimationState s in states.Values) if (s.enabled) return true; return false; } }
 		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
 		public bool Play(string name)
 		{
 			AnimationState s = this[name];
 			foreach (AnimationState o in states.Values) if (o != s && o.layer == s.layer) o.enabled = false;
-			if (!s.enabled) s.time = 0;
 			s.enabled = true;
-			s.weight = 1;
 			return true;
 		}
-		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0; } }
-		public void Stop(string name) { AnimationState s; if (states.TryGetValue(name, out s)) { s.enabled = false; s.time = 0; } }
-		public IEnumerator GetEnumerator() { return new List<AnimationState>(states.Values).GetEnumerator(); }
+		public void Stop() { foreach (AnimationState s in states.Values) s.enabled = false; }
 	}
 
 	public class AnimationState
 	{
-		internal AnimationState(string name) { this.name = name; }
-		public string name { get; set; }
+		internal AnimationState() { }
 		public float speed { get; set; } = 1;
 		public WrapMode wrapMode { get; set; }
 		public bool enabled { get; set; }
-		public float weight { get; set; }
-		public float time { get; set; }
 		public int layer { get; set; }
 	}
 }
