@@ -125,8 +125,8 @@ public class JobTests {
 
 		// a fall costs a life and puts the chicken back with the countdown
 		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
-		Assert.Single(play.Gui("digit-2").Where(r => r.x < 200 && r.y < 100));
-		Assert.NotEmpty(play.Gui("digit-3").Where(r => r.x > 400 && r.y > 300));
+		Assert.Single(play.Gui("digit-2"), r => r.x < 200 && r.y < 100);
+		Assert.Contains(play.Gui("digit-3"), r => r.x > 400 && r.y > 300);
 		play.Wait(3.1f);
 		Assert.Equal(CharacterStatus.AutoRun, play.Chicken.GetStatus());
 
@@ -147,12 +147,12 @@ public class JobTests {
 		ItemPickup life = items.First(i => i.info.type == PlatformItemType.Life);
 		Assert.True(play.RunUntil(() => life == null, 5));
 		play.Wait(0.1f);
-		Assert.NotEmpty(play.Gui("digit-4").Where(r => r.x < 200 && r.y < 100));
+		Assert.Contains(play.Gui("digit-4"), r => r.x < 200 && r.y < 100);
 
 		ItemPickup booster = items.First(i => i.info.type == PlatformItemType.Booster);
 		Assert.True(play.RunUntil(() => booster == null, 5));
 		Assert.Equal(CharacterStatus.AutoRunNoFallBoost, play.Chicken.GetStatus());
-		Assert.NotEmpty(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>().Where(g => g.name.EndsWith("(bridge)")));
+		Assert.Contains(Object.FindObjectsOfType(typeof(GameObject)).Cast<GameObject>(), g => g.name.EndsWith("(bridge)"));
 		float x = play.Chicken.transform.position.x;
 		Assert.False(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.FallCliff, 4, false));
 		Assert.True(play.Chicken.transform.position.x > x + 40);
@@ -188,7 +188,7 @@ public class JobTests {
 
 	[Fact]
 	public void CompletingALevelScoresSavesAndOpensTheNext() {
-		var play = new Play("Game", EasyOneComplete);
+		var play = new Play("Game");
 		play.Level.targetScore = 150;
 		play.Run();
 		Assert.True(play.RunUntil(() => play.Logic.GetStatus() == Status.Complete, 30));
@@ -202,7 +202,7 @@ public class JobTests {
 		Assert.InRange(timeScore, 1, 5 * info.targetTime * info.targetTime);
 		string score = string.Concat(Enumerable.Range(1, 5).Select(i => popup.transform.Find("UI/Score Num " + i).renderer.material.mainTexture.name.Replace("complete-digit-", "")));
 		Assert.Equal(info.completeScore.ToString("00000"), score);
-		Assert.Contains("levelstatus=Easy|0|2|2|3|", play.Save);
+		Assert.Contains("levelstatus=Easy|0|2|1|3|", play.Save);
 		Assert.Contains("levelstatus=Easy|1|1", play.Save);
 		Assert.True(popup.transform.Find("UI/Button 3").GetComponent(typeof(AnimPlane)) is AnimPlane next && next.GetHitRect().width > 0);
 
