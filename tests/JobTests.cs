@@ -210,8 +210,11 @@ public class JobTests {
 		play = new Play("Game", finalLevel);
 		play.Level.targetScore = 150;
 		play.Run();
+		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
+		play.Wait(3.1f);
 		Assert.True(play.RunUntil(() => play.Logic.GetStatus() == Status.Complete, 30));
 		play.Wait(6);
+		Assert.Equal(2, play.Level.achieveStar);
 		popup = Object.FindObjectOfType(typeof(PopupComplete)) as PopupComplete;
 		Assert.Equal(0, (popup.transform.Find("UI/Button 3").GetComponent(typeof(AnimPlane)) as AnimPlane).GetHitRect().width);
 	}
