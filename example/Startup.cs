@@ -26,9 +26,7 @@ public static class Startup {
 		Utils.EnableBgMusic(true);
 		Screen.width = width;
 		Screen.height = height;
-		dataDir = Path.GetFullPath(dataDir);
-		Directory.CreateDirectory(dataDir);
-		Application.persistentDataPath = dataDir;
+		Application.persistentDataPath = Path.GetFullPath(dataDir);
 		Scenes.Register();
 	}
 

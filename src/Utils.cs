@@ -108,9 +108,6 @@ public static class Utils {
 	
 	// One line each; a null slot is an empty line.
 	public static void SaveTextLinesToFile(string path, string[] lines) {
-		string dir = Path.GetDirectoryName(path);
-		if (dir != null && dir.Length > 0 && !Directory.Exists(dir))
-			Directory.CreateDirectory(dir);
 		using (StreamWriter writer = new StreamWriter(path, false)) {
 			for (int i = 0; i < lines.Length; ++i)
 				writer.WriteLine(lines[i] != null ? lines[i] : string.Empty);

@@ -87,8 +87,11 @@ public class Play {
 		for (int i = 0; i < Startup.FramesOf(seconds) && !done(); i++) {
 			Vector3 p = Chicken.transform.position;
 			float speed = Mathf.Max(Chicken.GetVelocity().x, 10);
-			if (jump && hold == 0 && Chicken.IsGrounded() && Ground(p.x + speed * Startup.Step + 0.1f, p.y) == null)
-				hold = Enumerable.Range(1, 30).FirstOrDefault(n => Lands(p, speed, n));
+			if (jump && hold == 0 && Chicken.IsGrounded()) {
+				var faces = Faces();
+				if (Ground(faces, p.x + speed * Startup.Step + 0.1f, p.y) == null)
+					hold = Enumerable.Range(1, 30).FirstOrDefault(n => Lands(faces, p, speed, n));
+			}
 			Input.SetButton("Jump", hold > 0);
 			if (hold > 0) hold--;
 			Startup.Frame();
@@ -99,13 +102,13 @@ public class Play {
 
 	// Whether a jump from p with Jump held for that many frames comes down on the ground (the controller's defaults:
 	// launch speed sqrt(2 * 20 * 1), no gravity while held, 60% of it while rising, then all of it).
-	static bool Lands(Vector3 p, float speed, int held) {
+	static bool Lands(List<(float x0, float y0, float x1, float y1)> faces, Vector3 p, float speed, int held) {
 		float x = p.x, y = p.y, vy = Mathf.Sqrt(40);
 		for (int frame = 0; frame < 120; frame++) {
 			if (frame >= held) vy = Mathf.Max(vy - (vy > 0 ? 12 : 20) * Startup.Step, -20);
 			float nx = x + speed * Startup.Step, ny = y + vy * Startup.Step;
-			float? ground = vy < 0 ? Ground(nx, ny) : null;
-			if (ground != null && ground.Value <= y && ground.Value >= ny - 0.1f) return Ground(nx + 1, ground.Value) != null;
+			float? ground = vy < 0 ? Ground(faces, nx, ny) : null;
+			if (ground != null && ground.Value <= y && ground.Value >= ny - 0.1f) return Ground(faces, nx + 1, ground.Value) != null;
 			x = nx;
 			y = ny;
 		}
@@ -125,8 +128,8 @@ public class Play {
 	}
 
 	// The height of the ground at x near the height y, or null over a gap.
-	static float? Ground(float x, float y) {
-		foreach (var f in Faces()) {
+	static float? Ground(List<(float x0, float y0, float x1, float y1)> faces, float x, float y) {
+		foreach (var f in faces) {
 			if (x < f.x0 || x > f.x1) continue;
 			float h = Mathf.Lerp(f.y0, f.y1, (x - f.x0) / (f.x1 - f.x0));
 			if (Mathf.Abs(h - y) < 3) return h;
