@@ -21,7 +21,7 @@ public static class Program {
 				Startup.RealTime = false;
 				continue;
 			}
-			string value = i + 1 < args.Length ? args[++i] : "";
+			string value = ++i < args.Length ? args[i] : "";
 			string[] wh = value.ToLowerInvariant().Split('x');
 			if (args[i - 1] == "--size" && wh.Length == 2 && int.TryParse(wh[0], out width) && int.TryParse(wh[1], out height)) continue;
 			if (args[i - 1] == "--data" && value.Length > 0) data = value;

@@ -120,6 +120,11 @@ public class JobTests {
 	public void MatchRunsFallsAndRenews() {
 		var play = new Play("Game");
 		play.Run();
+		// a tap on the lower right of the screen is the touch jump
+		play.Wait(0.5f);
+		play.Do("click 924 600");
+		Assert.Contains("sfx: jump", play.lines);
+		Assert.False(play.Chicken.IsGrounded());
 		Assert.True(play.RunUntil(() => play.Logic.GetMatchScore() > 40, 8));
 		Assert.True(play.Chicken.transform.position.x > 100);
 

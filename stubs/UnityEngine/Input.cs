@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		Escape = 27, Space = 32, LeftShift = 304
 	}
-	public enum TouchPhase { Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 	public enum DeviceOrientation { Unknown = 0, LandscapeLeft = 3, LandscapeRight = 4 }
 	public enum ScreenOrientation { LandscapeLeft = 3, LandscapeRight = 4 }
 
@@ -31,8 +31,20 @@ namespace UnityEngine
 		static readonly HashSet<string> down = new HashSet<string>(), up = new HashSet<string>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
+		static Vector3 lastMousePosition;
+		static bool mouseMoved;
+
 		public static Vector3 mousePosition { get; private set; }
-		public static Touch[] touches { get { return new Touch[0]; } }
+		// a touch screen reports the finger as the mouse and as a touch: one touch while the pointer is held
+		public static Touch[] touches
+		{
+			get
+			{
+				if (!GetMouseButton(0)) return new Touch[0];
+				TouchPhase phase = GetMouseButtonDown(0) ? TouchPhase.Began : mouseMoved ? TouchPhase.Moved : TouchPhase.Stationary;
+				return new Touch[] { new Touch { position = mousePosition, phase = phase } };
+			}
+		}
 		public static DeviceOrientation deviceOrientation { get; set; }
 
 		// host: position with y up from the bottom; held is the left button
@@ -65,12 +77,14 @@ namespace UnityEngine
 			}
 			last.Clear();
 			foreach (KeyValuePair<string, bool> p in held) last[p.Key] = p.Value;
+			mouseMoved = mousePosition != lastMousePosition;
+			lastMousePosition = mousePosition;
 		}
 
 		internal static void Reset()
 		{
 			held.Clear(); last.Clear(); down.Clear(); up.Clear(); axes.Clear();
-			mousePosition = Vector3.zero;
+			mousePosition = lastMousePosition = Vector3.zero;
 			deviceOrientation = DeviceOrientation.Unknown;
 		}
 	}
