@@ -267,6 +267,8 @@ public static class Scenes {
 		Add<CameraTargetAttributes>(chicken);
 		PlatformerController platformer = Add<PlatformerController>(chicken);
 		platformer.movement = new PlatformerControllerMovement();
+		platformer.texSpeed = Tex("button-speed", 200, 200);
+		platformer.texJump = Tex("button-jump", 200, 200);
 		Transform fx = Obj("Effect", chicken.transform).transform;
 		Obj("Trail", fx);
 		foreach (string e in new[] { "In Air", "Platform Dust", "Speed Line", "Power Up", "Power Up Start", "Booster" })

@@ -69,6 +69,7 @@ public class AudioController : MonoBehaviour
         }
         this.fadeIn = true;
         this.fadeDuration = duration;
+        this.stopAfterFadeOut = false;
         this.fadeTick = 0;
         this.music.volume = 0;
         // Playback is started only if needed, so a fade-in on a playing source restarts its volume

@@ -199,8 +199,9 @@ public class AnimateTile
     {
         if (this.plain != null)
         {
-            // Unity removes the object at the end of the frame; UpdateClouds also drops the
-            // AnimateTile from its list.
+            // Unity removes the object at the end of the frame, with the material instance that
+            // SetMainTexture gave it; UpdateClouds also drops the AnimateTile from its list.
+            UnityEngine.Object.Destroy(this.plain.renderer.material);
             UnityEngine.Object.Destroy(this.plain);
         }
     }

@@ -113,6 +113,10 @@ public class DressRoom : MonoBehaviour
 				{
 					ExecuteMenu(lastPressedControl);
 				}
+				else
+				{
+					HighlightItem(gameLogic.GetCurDress());
+				}
 			}
 			lastPressedControl = -1;
 		}

@@ -615,7 +615,7 @@ public class GameLogic : UnityEngine.MonoBehaviour
 			homeEnd.Shake();
 		}
 
-		if(fxMatchEndChickenHenPrefab != null)
+		if(fxMatchEndChickenHenPrefab != null && end != null)
 		{
 			fxMatchEndChickenHen = Instantiate(fxMatchEndChickenHenPrefab) as UnityEngine.GameObject;
 			fxMatchEndChickenHen.transform.localPosition = end.transform.position + new UnityEngine.Vector3(0, 1, 0);

@@ -15,6 +15,7 @@ public class GameSettingManager : MonoBehaviour {
 	private bool loaded = false;
 	
 	public virtual void EnableMusic(bool enable) {
+		EnsureInit();
 		isMusicEnabled = enable;
 		Utils.EnableBgMusic(enable);
 	}
@@ -25,6 +26,7 @@ public class GameSettingManager : MonoBehaviour {
 	}
 	
 	public virtual void EnableSfx(bool enable) {
+		EnsureInit();
 		isSfxEnabled = enable;
 		Utils.EnableSfx(enable);
 	}
@@ -35,6 +37,7 @@ public class GameSettingManager : MonoBehaviour {
 	}
 	
 	public virtual void EraseData() {
+		EnsureInit();
 		latestHelpControl = "normal";
 		isHelpControlNeeded = true;
 		Save();
@@ -44,6 +47,7 @@ public class GameSettingManager : MonoBehaviour {
 		if (help == null || help.Length == 0)
 			return;
 		
+		EnsureInit();
 		latestHelpControl = help;
 		isHelpControlNeeded = true;
 		Save();
@@ -55,6 +59,7 @@ public class GameSettingManager : MonoBehaviour {
 	}
 	
 	public virtual void TurnOffHelpControl() {
+		EnsureInit();
 		isHelpControlNeeded = false;
 	}
 	

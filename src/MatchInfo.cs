@@ -139,6 +139,7 @@ public class MatchInfo:MonoBehaviour {
 	public IEnumerator WarningPopup() {
 		warningPopup.Reset();
 		warningPopup.SetVisible(true);
+		warningPopup.SetId(1);
 		warningPopup.Zoom(0.5f,1,0.6f,EaseMotionEffect.Elastic,0,WrapMode.ClampForever);
 		if (warningPopup.IsVisible()) {
 			yield return new WaitForSeconds(2);
@@ -149,10 +150,12 @@ public class MatchInfo:MonoBehaviour {
 			yield return new WaitForSeconds(0.2f);
 			warningPopup.SetVisible(false);
 		}
+		warningPopup.SetId(-1);
 	}
 
 	private void ClearWarningPopup() {
 		warningPopup.Reset();
+		warningPopup.SetId(-1);
 		warningPopup.SetVisible(false);
 	}
 
@@ -236,7 +239,7 @@ public class MatchInfo:MonoBehaviour {
 
 	private void DrawTime(float time,Vector2 pos) {
 		var mins=(int)Mathf.Floor(time/60);
-		var secs=(int)Mathf.Round(time%60);
+		var secs=(int)Mathf.Floor(time%60);
 		DrawNumber(mins>=10?mins.ToString():"0"+mins.ToString(),pos,0.4f,0);
 		var w=digit[10].width*scaleRatio*0.4f;
 		var h=digit[10].height*scaleRatio*0.4f;

@@ -89,6 +89,7 @@ public void Update () {
 	}
 	if(Input.GetKeyDown(KeyCode.Escape)) {
 		Utils.PlaySfx("click", 1.0f);
+		gameSettingManager.Save();
 		GotoScene(GameConstants.KScreenHome);
 	}
 }

@@ -164,7 +164,7 @@ public class PlatformerController : MonoBehaviour {
 		// In SaveLife a jump press ends the wait early by switching to statusNext. Otherwise the
 		// press time is stored, and ApplyJumping honours it for jump.timeout seconds, so a press
 		// just before landing still jumps.
-		if (IsJumpButtonPressed() && canControl) {
+		if (IsJumpButtonPressed() && (canControl || status == CharacterStatus.SaveLife)) {
 			if (status == CharacterStatus.SaveLife) {
 				SetStatus(statusNext);
 			}
@@ -395,7 +395,7 @@ public class PlatformerController : MonoBehaviour {
 			jump.Reset();
 			UpdateMoveSpeed(1.0f);
 			canControl = false;
-			UpdateJoystick(false, false);
+			UpdateJoystick(false, true);
 			if (!saveLifeFlag) {
 				statusElapse = 0;
 				statusDuration = 3.0f;
@@ -555,7 +555,8 @@ public class PlatformerController : MonoBehaviour {
 		if (transform.Find("chicken_comb") != null) {
 			var combGo = transform.Find("chicken_comb").gameObject;
 			combGo.active = withComb;
-			combGo.renderer.material = bodyMat;
+			if (bodyMat != null)
+				combGo.renderer.material = bodyMat;
 		}
 	}
 	
@@ -682,10 +683,10 @@ public class PlatformerController : MonoBehaviour {
 			return;
 		}
 
-		// Grounded frames keep pushing down, up to maxFallSpeed, so the CharacterController keeps
+		// Grounded frames push down by one frame of gravity, so the CharacterController keeps
 		// touching the ground and reports isGrounded.
 		if (controller.isGrounded) {
-			movement.verticalSpeed -= movement.gravity * Time.deltaTime;
+			movement.verticalSpeed = -movement.gravity * Time.deltaTime;
 		}
 		else if (movement.verticalSpeed < 0) {
 			movement.verticalSpeed -= movement.gravity * Time.deltaTime;
@@ -868,15 +869,15 @@ public class PlatformerController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Records which inputs are enabled and hides both button textures.
+	/// Records which inputs are enabled and shows only their button textures.
 	/// </summary>
 	private void UpdateJoystick(bool showSpeed, bool showJump) {
 		joystickSpeedEnabled = showSpeed;
 		if (joystickSpeed != null)
-			joystickSpeed.SetVisible(false);
+			joystickSpeed.SetVisible(showSpeed);
 		joystickJumpEnabled = showJump;
 		if (joystickJump != null)
-			joystickJump.SetVisible(false);
+			joystickJump.SetVisible(showJump);
 	}
 	
 	/// <summary>

@@ -268,7 +268,7 @@ private void AbortScoreAnim() {
 	numberAnimTick = -1;
 	
 	scoreAnim = 6;
-	timer.Reset();
+	timer.RemoveTimer(TimerId.KMatchCompleteScoreAnim);
 	timer.AddTimer(TimerId.KMatchCompleteScoreAnim, 0.2f);
 
 	bonus.SetVisible(false);

@@ -135,6 +135,7 @@ public class ScrollMenuLayout : MonoBehaviour {
 					if (autoSelect) {
 						Vector2 intense = new Vector2();
 						if (gesture != null) intense = gesture.GetFlyGestureIntense();
+						if (!horizontal) intense.x = intense.y;
 						if (Mathf.Abs(intense.x) >= 1000) curItem = Mathf.Clamp(curItem + (intense.x > 0 ? -1 : 1), 0, items.Length - 1);
 						
 						targetScrollPos = (0 - curItem) * itemInterval;

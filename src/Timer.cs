@@ -18,7 +18,7 @@ public class TimerInfo: System.Object {
 
 [Serializable]
 public class Timer : MonoBehaviour {
-	private List<TimerInfo> timers;
+	private List<TimerInfo> timers = new List<TimerInfo>();
 
 	public virtual void Awake () {
 		timers = new List<TimerInfo>();

@@ -90,6 +90,12 @@ public class JobTests {
 		play.ClickPlane(GameConstants.KMenuBack);
 		Assert.Contains("music=False", play.Settings);
 		Assert.Contains("sfx=False", play.Settings);
+
+		// the escape key leaves the options with their changes saved as well
+		play = new Play("Option");
+		play.ClickPlane(GameConstants.KMenuMusicOff);
+		play.Do("press escape");
+		Assert.Contains("music=False", play.Settings);
 	}
 
 	[Fact]
@@ -120,19 +126,29 @@ public class JobTests {
 	public void MatchRunsFallsAndRenews() {
 		var play = new Play("Game");
 		play.Run();
-		// a tap on the lower right of the screen is the touch jump
+		// a tap on the jump button at the lower right is the touch jump
 		play.Wait(0.5f);
-		play.Do("click 924 600");
+		Assert.Single(play.Gui("button-jump"));
+		play.Do("click 924 700");
 		Assert.Contains("sfx: jump", play.lines);
 		Assert.False(play.Chicken.IsGrounded());
 		Assert.True(play.RunUntil(() => play.Logic.GetMatchScore() > 40, 8));
 		Assert.True(play.Chicken.transform.position.x > 100);
+
+		// walking off a ledge starts the fall slowly
+		Assert.True(play.RunUntil(() => !play.Chicken.IsGrounded(), 20, false));
+		Assert.True(play.Chicken.GetVelocity().y > -5);
 
 		// a fall costs a life and puts the chicken back with the countdown
 		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
 		Assert.Single(play.Gui("digit-2"), r => r.x < 200 && r.y < 100);
 		Assert.Contains(play.Gui("digit-3"), r => r.x > 400 && r.y > 300);
 		play.Wait(3.1f);
+		Assert.Equal(CharacterStatus.AutoRun, play.Chicken.GetStatus());
+
+		// a jump press ends the countdown early
+		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
+		play.Do("press space");
 		Assert.Equal(CharacterStatus.AutoRun, play.Chicken.GetStatus());
 
 		// losing every life renews the match at the renew point
@@ -168,14 +184,17 @@ public class JobTests {
 		var play = new Play("Game");
 		play.Run();
 		play.RunUntil(() => false, 1);
+		play.Logic.WarningPopup();
 		play.Do("press escape");
 		Assert.Equal(Status.Pause, play.Logic.GetStatus());
+		Assert.Empty(play.Gui("warning"));
 		Vector3 at = play.Chicken.transform.position;
 		play.Wait(1);
 		Assert.Equal(at, play.Chicken.transform.position);
 
 		play.ClickGui("pause-resume");
 		Assert.Equal(Status.Start, play.Logic.GetStatus());
+		Assert.Single(play.Gui("warning"));
 		play.RunUntil(() => false, 0.3f);
 		Assert.NotEqual(at, play.Chicken.transform.position);
 

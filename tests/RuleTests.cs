@@ -92,6 +92,14 @@ public class RuleTests {
 		loaded.SetLatestHelpControl("speedup");
 		Assert.True(Add<GameSettingManager>(new GameObject("Again")).IsHelpControlNeeded());
 		Assert.Equal("speedup", Add<GameSettingManager>(new GameObject("Again")).GetLatestHelpControl());
+
+		// a change or an erase before any read keeps the stored settings
+		var fresh = Add<GameSettingManager>(new GameObject("Fresh"));
+		fresh.EnableSfx(false);
+		Assert.False(fresh.IsSfxEnabled());
+		Assert.False(fresh.IsMusicEnabled());
+		Add<GameSettingManager>(new GameObject("Erase")).EraseData();
+		Assert.Contains("music=False", File.ReadAllText(Utils.GetAppDataPath() + "settings.dat"));
 	}
 
 	[Fact]
@@ -168,6 +176,10 @@ public class RuleTests {
 		Startup.Frames(Startup.FramesOf(1.6f));
 		Assert.Equal(0, source.volume);
 		Assert.False(source.isPlaying);
+		// a fade-in after a stopping fade-out keeps playing
+		music.FadeIn(1);
+		Startup.Frames(Startup.FramesOf(1.1f));
+		Assert.True(source.isPlaying);
 	}
 
 	[Fact]
