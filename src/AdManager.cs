@@ -17,7 +17,7 @@ public class AdManager : UnityEngine.MonoBehaviour
     
     public AdManager()
     {
-        this.checkAdUrl = "http://adcheck.example/cia.php";
+        this.checkAdUrl = "https://adcheck.example/cia.php";
         this.appid = "YOUR_APP_ID";
     }
     

@@ -263,30 +263,32 @@ public class JobTests {
 		Assert.DoesNotContain(AdCheck("YOUR_APP_ID=raw:ad=x aid=ca-test/7"), l => l.StartsWith("banner: create"));
 	}
 
-	// Starts the ad-check stand-in with one app setting, opens Home through it and returns the lines written.
-	static System.Collections.Generic.List<string> AdCheck(string app) {
+	// Starts the ad-check stand-in with one app setting, runs the start's Home for a second and a half through it (the
+	// stand-in as the https proxy, its certificate trusted) and returns the lines written.
+	static string[] AdCheck(string app) {
 		var free = new TcpListener(IPAddress.Loopback, 0);
 		free.Start();
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
-		string server = Path.Combine(Path.GetDirectoryName(typeof(JobTests).Assembly.Location), "AdCheckServer.dll");
+		string bin = Path.GetDirectoryName(typeof(JobTests).Assembly.Location);
+		string data = new Play(null).data;
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-		foreach (string arg in new[] { server, "--port", port.ToString(), "--app", app }) info.ArgumentList.Add(arg);
-		using (Process process = Process.Start(info)) {
+		foreach (string arg in new[] { Path.Combine(bin, "AdCheckServer.dll"), "--port", port.ToString(), "--cert", Path.Combine(data, "adcheck.pem"), "--app", app }) info.ArgumentList.Add(arg);
+		using (Process server = Process.Start(info)) {
 			try {
-				process.StandardOutput.ReadLine();
-				Play.UseAdServer(port);
-				var play = new Play("Home");
-				for (int i = 0; i < 100 && !play.lines.Any(l => l.StartsWith("banner") || l.StartsWith("error")); i++) {
-					System.Threading.Thread.Sleep(20);
-					play.Do("wait 0.03");
+				server.StandardOutput.ReadLine();
+				var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+				foreach (string arg in new[] { Path.Combine(bin, "Example.dll"), "--data", data }) start.ArgumentList.Add(arg);
+				start.Environment["https_proxy"] = "http://127.0.0.1:" + port;
+				start.Environment["SSL_CERT_FILE"] = Path.Combine(data, "adcheck.pem");
+				using (Process game = Process.Start(start)) {
+					game.StandardInput.Write("wait 1.5\nquit\n");
+					game.StandardInput.Close();
+					return game.StandardOutput.ReadToEnd().Split('\n');
 				}
-				play.Wait(0.1f);
-				return play.lines;
 			}
 			finally {
-				process.Kill();
-				Play.UseAdServer(9);
+				server.Kill();
 			}
 		}
 	}

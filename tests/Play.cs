@@ -17,12 +17,8 @@ public class Play {
 	public readonly List<string> lines = new List<string>();
 
 	static Play() {
-		// the Home scene's ad check goes to this machine: a closed port, unless a test starts the stand-in server
-		UseAdServer(9);
-	}
-
-	public static void UseAdServer(int port) {
-		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+		// the Home scene's ad check goes to this machine: a closed port (the ad check's test runs the start on its own)
+		HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:9");
 	}
 
 	public Play(string scene, params string[] save) {

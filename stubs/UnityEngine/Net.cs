@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's WWW: a real HTTP GET through HttpClient (which honours http_proxy).
+// Stand-in for the Unity engine's WWW: a real HTTP or HTTPS GET through HttpClient (which honours http_proxy and https_proxy).
 using System;
 using System.Net;
 using System.Net.Http;
