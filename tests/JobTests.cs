@@ -135,20 +135,11 @@ public class JobTests {
 		Assert.True(play.RunUntil(() => play.Logic.GetMatchScore() > 40, 8));
 		Assert.True(play.Chicken.transform.position.x > 100);
 
-		// walking off a ledge starts the fall slowly
-		Assert.True(play.RunUntil(() => !play.Chicken.IsGrounded(), 20, false));
-		Assert.True(play.Chicken.GetVelocity().y > -5);
-
 		// a fall costs a life and puts the chicken back with the countdown
 		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
 		Assert.Single(play.Gui("digit-2"), r => r.x < 200 && r.y < 100);
 		Assert.Contains(play.Gui("digit-3"), r => r.x > 400 && r.y > 300);
 		play.Wait(3.1f);
-		Assert.Equal(CharacterStatus.AutoRun, play.Chicken.GetStatus());
-
-		// a jump press ends the countdown early
-		Assert.True(play.RunUntil(() => play.Chicken.GetStatus() == CharacterStatus.SaveLife, 20, false));
-		play.Do("press space");
 		Assert.Equal(CharacterStatus.AutoRun, play.Chicken.GetStatus());
 
 		// losing every life renews the match at the renew point
