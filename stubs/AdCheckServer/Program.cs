@@ -70,10 +70,7 @@ static class Program {
 		using (client) {
 			try {
 				Stream stream = client.GetStream();
-				var reader = new StreamReader(stream, Encoding.ASCII);
-				string requestLine = reader.ReadLine() ?? "";
-				string line;
-				while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
+				string requestLine = ReadRequest(stream);
 				if (requestLine.StartsWith("CONNECT ")) {
 					// the tunnel is open; the request comes inside it, over TLS
 					byte[] established = Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n");
@@ -81,9 +78,7 @@ static class Program {
 					var tls = new SslStream(stream);
 					tls.AuthenticateAsServer(certificate);
 					stream = tls;
-					reader = new StreamReader(stream, Encoding.ASCII);
-					requestLine = reader.ReadLine() ?? "";
-					while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
+					requestLine = ReadRequest(stream);
 				}
 				string[] parts = requestLine.Split(' ');
 				string target = parts.Length > 1 ? parts[1] : "";
@@ -99,6 +94,15 @@ static class Program {
 			catch (IOException) { }
 			catch (AuthenticationException) { }
 		}
+	}
+
+	// Reads a request's head and returns its first line ("" at the end of the stream).
+	static string ReadRequest(Stream stream) {
+		var reader = new StreamReader(stream, Encoding.ASCII);
+		string requestLine = reader.ReadLine() ?? "";
+		string line;
+		while (!string.IsNullOrEmpty(line = reader.ReadLine())) { }
+		return requestLine;
 	}
 
 	// The value of a query parameter of a path ("/cia.php?a=..") or a full URL ("http://host/cia.php?a=..").
