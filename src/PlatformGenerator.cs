@@ -5,7 +5,6 @@ using UnityScript.Lang;
 using Boo.Lang.Runtime;
 using Array = UnityScript.Lang.Array;
 
-#pragma warning disable CS0168
 [Serializable]
 public class PlatformGenerator : MonoBehaviour
 {
@@ -56,7 +55,7 @@ public class PlatformGenerator : MonoBehaviour
 
   public virtual void OnDrawGizmos()
   {
-    Gizmos.DrawIcon((Vector3) platformLowestPos, "Skull And Crossbones Icon.tif");
+    Gizmos.DrawIcon(platformLowestPos, "Skull And Crossbones Icon.tif");
   }
 
   public virtual void Start()
@@ -70,24 +69,24 @@ public class PlatformGenerator : MonoBehaviour
 
   public virtual void Update()
   {
-    if (this.gameLogic.status == Status.MainMenu || (UnityEngine.Object) this.characterPosition == (UnityEngine.Object) null)
+    if (this.gameLogic.status == Status.MainMenu || this.characterPosition == null)
       return;
     GameLevelInfo curGameLevel = this.gameLevelManager.GetCurGameLevel();
     float endPos = curGameLevel.targetScore <= 0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
-    if ((double) this.lastPlatformPos.x <= (double) endPos)
+    if (this.lastPlatformPos.x <= endPos)
     {
       this.platformLowestPosInOneGeneration = new Vector2(0.0f, Mathf.Infinity);
       if (this.finalPlatform)
       {
         Vector2 safePos = this.lastPlatformPos + this.newPlatformPosOffset + new Vector2(Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetXVar.x, this.newPlatformPosOffsetXVar.y)), Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetYVar.x, this.newPlatformPosOffsetYVar.y)));
         this.GenerateSafePlatform(safePos, curGameLevel.difficulty != GameDifficulty.Survival ? -1 : 12);
-        if ((double) curGameLevel.targetScore > 0.0)
+        if (curGameLevel.targetScore > 0)
           this.finalSafePlatformPos = safePos.x;
         this.platformUpdated = true;
       }
-      else if ((double) this.characterPosition.position.x + (double) this.generationTriggerDistance > (double) this.lastPlatformPos.x)
+      else if (this.characterPosition.position.x + this.generationTriggerDistance > this.lastPlatformPos.x)
       {
-        if (this.dangerPlatformCandidates.length > 0 && (double) UnityEngine.Random.value < (double) this.dangerPlatformChance)
+        if (this.dangerPlatformCandidates.length > 0 && UnityEngine.Random.value < this.dangerPlatformChance)
         {
           this.GenerateDangerPlatform();
           this.gameLogic.WarningPopup();
@@ -105,10 +104,10 @@ public class PlatformGenerator : MonoBehaviour
       for (int index = 0; index < this.allPlatforms.length; ++index)
       {
         PlatformInfo platformInfo = this.allPlatforms[index] as PlatformInfo;
-        if (platformInfo.platform.active && (double) platformInfo.lowestPos.y < (double) lowestPos.y)
+        if (platformInfo.platform.active && platformInfo.lowestPos.y < lowestPos.y)
           lowestPos = platformInfo.lowestPos;
       }
-      if ((double) lowestPos.y < (double) Mathf.Infinity)
+      if (lowestPos.y < Mathf.Infinity)
         this.SetLowestPos(lowestPos);
     }
     if (this.connectPlatforms)
@@ -118,9 +117,9 @@ public class PlatformGenerator : MonoBehaviour
 
   public virtual void SetDifficulty(GameLevelInfo info)
   {
-    this.newPlatformCandidates = (int[])null;
-    ((CollectionBase) this.dangerPlatformCandidates).Clear();
-    float progress = !GameConstants.IsLiteVersion() ? (float) info.level * 1f / (float) (GameConstants.KMaxLevel - 1) : (float) info.level * 1f / (float) (GameConstants.KLiteAvailLevel - 1);
+    this.newPlatformCandidates = null;
+    this.dangerPlatformCandidates.Clear();
+    float progress = !GameConstants.IsLiteVersion() ? info.level * 1f / (GameConstants.KMaxLevel - 1) : info.level * 1f / (GameConstants.KLiteAvailLevel - 1);
     int stage1 = 0;
     int stage2 = 0;
     int stage3 = 0;
@@ -151,37 +150,37 @@ public class PlatformGenerator : MonoBehaviour
         stage4 = 11;
       }
       if (info.level <= stage1)
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy1);
       else if (info.level <= stage2)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy2);
         if (info.level >= stage2 - 1)
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy1);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy1);
       }
       else if (info.level <= stage3)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy3);
         if (info.level >= stage3 - 1)
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy2);
       }
       else if (info.level <= stage4)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy4);
         if (info.level >= stage4 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy3);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy2);
         }
       }
       else
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy1);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy2);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy3);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternEasy4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternEasy4);
       }
-      this.dangerPlatformChance = ((double) info.level != 0.0 ? 0.1f : 0.0f) + 0.25f * progress;
-      this.dangerPlatformRepeatVar = (double) progress >= 0.600000023841858 ? new Vector2(2f, 5f) : new Vector2(3f, 3f);
+      this.dangerPlatformChance = (info.level != 0 ? 0.1f : 0.0f) + 0.25f * progress;
+      this.dangerPlatformRepeatVar = progress >= 0.6f ? new Vector2(2f, 5f) : new Vector2(3f, 3f);
     }
     else if (info.difficulty == GameDifficulty.Normal)
     {
@@ -198,44 +197,44 @@ public class PlatformGenerator : MonoBehaviour
       stage3 = 8;
       stage4 = 11;
       if (info.level <= stage1)
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal1);
       else if (info.level <= stage2)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
         if (info.level >= stage2 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal1);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal1);
         }
       }
       else if (info.level <= stage3)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
         if (info.level >= stage3 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal1);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal1);
         }
       }
       else if (info.level <= stage4)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal4);
         if (info.level >= stage4 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal4);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal4);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
         }
       }
       else
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal1);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal4);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal4);
       }
       this.dangerPlatformChance = Mathf.Lerp(0.15f, 0.4f, progress);
       this.dangerPlatformRepeatVar = new Vector2(3f, 6f);
@@ -256,61 +255,59 @@ public class PlatformGenerator : MonoBehaviour
       stage4 = 11;
       stage5 = 14;
       if (info.level <= stage1)
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard1);
       else if (info.level <= stage2)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
         if (info.level >= stage2 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard1);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard1);
         }
       }
       else if (info.level <= stage3)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
         if (info.level >= stage3 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard1);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard1);
         }
       }
       else if (info.level <= stage4)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
         if (info.level >= stage4 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
         }
       }
       else if (info.level <= stage5)
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
         if (info.level >= stage5 - 1)
         {
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-          this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+          this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
         }
       }
       else
       {
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard1);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-        this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard1);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+        this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
       }
       this.dangerPlatformChance = Mathf.Lerp(0.15f, 0.4f, progress);
       this.dangerPlatformRepeatVar = new Vector2(3f, 6f);
     }
-    else
+    else if (info.difficulty == GameDifficulty.Survival)
     {
-      if (info.difficulty != GameDifficulty.Survival)
-        return;
       this.newPlatformCandidates = new int[] { 1, 3, 2 };
       this.newPlatformPosOffset = new Vector2(8f, 0.0f);
       this.newPlatformPosOffsetXVar = new Vector2(-2f, 6f);
@@ -319,10 +316,10 @@ public class PlatformGenerator : MonoBehaviour
       this.newPlatformEmptyChance = 0.2f;
       this.maxRandomContineousLength = 30f;
       this.safeSlopeDownPlatform = false;
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal1);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal2);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal3);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternNormal4);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal1);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal2);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal3);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternNormal4);
       this.dangerPlatformChance = 0.15f;
       this.dangerPlatformRepeatVar = new Vector2(3f, 6f);
     }
@@ -335,15 +332,15 @@ public class PlatformGenerator : MonoBehaviour
       for (int index = 0; index < this.allPlatforms.length; ++index)
       {
         PlatformInfo platformInfo = this.allPlatforms[index] as PlatformInfo;
-        if ((UnityEngine.Object) platformInfo.bridge != (UnityEngine.Object) null)
+        if (platformInfo.bridge != null)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.bridge);
-          platformInfo.bridge = (GameObject) null;
+          UnityEngine.Object.Destroy(platformInfo.bridge);
+          platformInfo.bridge = null;
         }
-        UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.platform);
-        platformInfo.subbridges = (GameObject[]) null;
+        UnityEngine.Object.Destroy(platformInfo.platform);
+        platformInfo.subbridges = null;
       }
-      ((CollectionBase) this.allPlatforms).Clear();
+      this.allPlatforms.Clear();
     }
     this.platformUpdated = true;
     this.lastPlatformPos = this.gameLogic.platformStartPoint;
@@ -357,21 +354,21 @@ public class PlatformGenerator : MonoBehaviour
   {
     if (this.allPlatforms != null)
     {
-      for (int index1 = 0; index1 < this.allPlatforms.length; ++index1)
+      for (int index = 0; index < this.allPlatforms.length; ++index)
       {
-        PlatformInfo platformInfo = this.allPlatforms[index1] as PlatformInfo;
+        PlatformInfo platformInfo = this.allPlatforms[index] as PlatformInfo;
         if (platformInfo.platform.active)
           platformInfo.platform.SetActiveRecursively(false);
-        if ((UnityEngine.Object) platformInfo.bridge != (UnityEngine.Object) null)
+        if (platformInfo.bridge != null)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.bridge);
-          platformInfo.bridge = (GameObject) null;
+          UnityEngine.Object.Destroy(platformInfo.bridge);
+          platformInfo.bridge = null;
         }
         if (platformInfo.subbridges != null)
         {
-          for (int index2 = 0; index2 < platformInfo.subbridges.Length; ++index2)
-            UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.subbridges[index2]);
-          platformInfo.subbridges = (GameObject[]) null;
+          for (int bridgeIndex = 0; bridgeIndex < platformInfo.subbridges.Length; ++bridgeIndex)
+            UnityEngine.Object.Destroy(platformInfo.subbridges[bridgeIndex]);
+          platformInfo.subbridges = null;
         }
       }
     }
@@ -391,7 +388,7 @@ public class PlatformGenerator : MonoBehaviour
       if (!platformInfo.platform.active && Utils.IsRectIntersect(platformBounds, bounds))
       {
         platformInfo.platform.SetActiveRecursively(true);
-        if (platformInfo.dangerType > 0 && (double) platformInfo.endPos.x >= (double) characterPosition.x)
+        if (platformInfo.dangerType > 0 && platformInfo.endPos.x >= characterPosition.x)
           this.gameLogic.WarningPopup();
         this.platformUpdated = true;
       }
@@ -409,16 +406,16 @@ public class PlatformGenerator : MonoBehaviour
       if (platformInfo.platform.active && !Utils.IsRectIntersect(platformBounds, bounds))
       {
         platformInfo.platform.SetActiveRecursively(false);
-        if ((UnityEngine.Object) platformInfo.bridge != (UnityEngine.Object) null)
+        if (platformInfo.bridge != null)
         {
-          UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.bridge);
-          platformInfo.bridge = (GameObject) null;
+          UnityEngine.Object.Destroy(platformInfo.bridge);
+          platformInfo.bridge = null;
         }
         if (platformInfo.subbridges != null)
         {
-          for (int index1 = 0; index1 < platformInfo.subbridges.Length; ++index1)
-            UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.subbridges[index1]);
-          platformInfo.subbridges = (GameObject[]) null;
+          for (int bridgeIndex = 0; bridgeIndex < platformInfo.subbridges.Length; ++bridgeIndex)
+            UnityEngine.Object.Destroy(platformInfo.subbridges[bridgeIndex]);
+          platformInfo.subbridges = null;
         }
         this.platformUpdated = true;
       }
@@ -439,55 +436,49 @@ public class PlatformGenerator : MonoBehaviour
   {
     GameLevelInfo curGameLevel = this.gameLevelManager.GetCurGameLevel();
     float level = Mathf.Min((float) (GameConstants.KMaxLevel - 1), (float) curGameLevel.checkPointComplete);
-    float progress = level / (float) (GameConstants.KMaxLevel - 1);
+    float progress = level / (GameConstants.KMaxLevel - 1);
     this.dangerPlatformChance = Mathf.Lerp(0.15f, 0.4f, progress);
-    if ((double) level >= 10.0)
+    if (level >= 10)
     {
-      ((CollectionBase) this.dangerPlatformCandidates).Clear();
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
+      this.dangerPlatformCandidates.Clear();
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
     }
-    else if ((double) level >= 6.0)
+    else if (level >= 6)
     {
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
     }
-    else if ((double) level >= 2.0)
+    else if (level >= 2)
     {
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard1);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard2);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard3);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard4);
-      this.dangerPlatformCandidates.Add((object) this.dangerPlatformPatternHard5);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard1);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard2);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard3);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard4);
+      this.dangerPlatformCandidates.Add(this.dangerPlatformPatternHard5);
     }
     this.newPlatformEmptyChance = Mathf.Lerp(0.2f, 0.5f, progress);
     this.maxRandomContineousLength = Mathf.Lerp(30f, 20f, progress);
-    if ((double) level >= 6.0)
-      this.newPlatformCandidates = new int[4]
-      {
-        1,
-        3,
-        2,
-        2
-      };
-    this.newPlatformPosOffset = new Vector2(Mathf.Round(Mathf.Lerp(8f, 18f, level / (float) (GameConstants.KMaxLevel - 1))), 0.0f);
-    this.newPlatformPosOffsetXVar = new Vector2(Mathf.Round(Mathf.Lerp(-2f, -4f, level / (float) (GameConstants.KMaxLevel - 1))), Mathf.Round(Mathf.Lerp(6f, 18f, level / (float) (GameConstants.KMaxLevel - 1))));
-    this.newPlatformPosOffsetYVar = new Vector2(Mathf.Round(Mathf.Lerp(-4f, -6f, level / (float) (GameConstants.KMaxLevel - 1))), Mathf.Round(Mathf.Lerp(3f, 6f, level / (float) (GameConstants.KMaxLevel - 1))));
+    if (level >= 6)
+      this.newPlatformCandidates = new int[] { 1, 3, 2, 2 };
+    this.newPlatformPosOffset = new Vector2(Mathf.Round(Mathf.Lerp(8f, 18f, level / (GameConstants.KMaxLevel - 1))), 0.0f);
+    this.newPlatformPosOffsetXVar = new Vector2(Mathf.Round(Mathf.Lerp(-2f, -4f, level / (GameConstants.KMaxLevel - 1))), Mathf.Round(Mathf.Lerp(6f, 18f, level / (GameConstants.KMaxLevel - 1))));
+    this.newPlatformPosOffsetYVar = new Vector2(Mathf.Round(Mathf.Lerp(-4f, -6f, level / (GameConstants.KMaxLevel - 1))), Mathf.Round(Mathf.Lerp(3f, 6f, level / (GameConstants.KMaxLevel - 1))));
     this.finalPlatform = false;
   }
 
   public virtual Vector2 FindSafeRenewPoint(Vector2 from)
   {
     from -= new Vector2(1f, 0.0f);
-    PlatformInfo platformInfo = (PlatformInfo) null;
+    PlatformInfo platformInfo = null;
     for (int index = this.allPlatforms.length - 1; index >= 0; --index)
     {
       PlatformInfo candidate = this.allPlatforms[index] as PlatformInfo;
-      if ((double) candidate.startPos.x <= (double) from.x && candidate.dangerType == 0 && candidate.tiles.length >= 2)
+      if (candidate.startPos.x <= from.x && candidate.dangerType == 0 && candidate.tiles.length >= 2)
       {
         platformInfo = candidate;
         break;
@@ -512,21 +503,21 @@ public class PlatformGenerator : MonoBehaviour
     {
       if (this.allPlatforms == null)
         return;
-      for (int index1 = 0; index1 < this.allPlatforms.length; ++index1)
+      for (int index = 0; index < this.allPlatforms.length; ++index)
       {
-        PlatformInfo platformInfo = this.allPlatforms[index1] as PlatformInfo;
+        PlatformInfo platformInfo = this.allPlatforms[index] as PlatformInfo;
         if (platformInfo.platform.active)
         {
-          if ((UnityEngine.Object) platformInfo.bridge != (UnityEngine.Object) null)
+          if (platformInfo.bridge != null)
           {
-            UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.bridge);
-            platformInfo.bridge = (GameObject) null;
+            UnityEngine.Object.Destroy(platformInfo.bridge);
+            platformInfo.bridge = null;
           }
           if (platformInfo.subbridges != null)
           {
-            for (int index2 = 0; index2 < platformInfo.subbridges.Length; ++index2)
-              UnityEngine.Object.Destroy((UnityEngine.Object) platformInfo.subbridges[index2]);
-            platformInfo.subbridges = (GameObject[]) null;
+            for (int bridgeIndex = 0; bridgeIndex < platformInfo.subbridges.Length; ++bridgeIndex)
+              UnityEngine.Object.Destroy(platformInfo.subbridges[bridgeIndex]);
+            platformInfo.subbridges = null;
           }
         }
       }
@@ -543,13 +534,12 @@ public class PlatformGenerator : MonoBehaviour
     GameLevelInfo curGameLevel = this.gameLevelManager.GetCurGameLevel();
     PlatformInfo platformInfo = new PlatformInfo();
     Vector2 platformStartPos = this.lastPlatformPos + this.newPlatformPosOffset + new Vector2(Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetXVar.x, this.newPlatformPosOffsetXVar.y)), Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetYVar.x, this.newPlatformPosOffsetYVar.y)));
-    GameObject container = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformContainerPrefabs) as GameObject;
-    ((UnityEngine.Object) container).name = "Platform " + (object) (this.allPlatforms.length + 1);
+    GameObject container = UnityEngine.Object.Instantiate(this.platformContainerPrefabs) as GameObject;
+    container.name = "Platform " + (this.allPlatforms.length + 1);
     container.transform.parent = this.transform;
     container.transform.localPosition = new Vector3(platformStartPos.x, platformStartPos.y, 0.0f);
-    float endPos = (double) curGameLevel.targetScore <= 0.0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
+    float endPos = curGameLevel.targetScore <= 0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
     Vector2 lowestPos = platformStartPos;
-    GameObject tile = (GameObject) null;
     Vector2 flatStep = new Vector2(6f, 0.0f);
     Vector2 slopeUpStep = new Vector2(6f, 2f);
     Vector2 slopeDownStep = new Vector2(6f, -2f);
@@ -559,7 +549,7 @@ public class PlatformGenerator : MonoBehaviour
     int tileType = this.newPlatformCandidates[UnityEngine.Random.Range(0, this.newPlatformCandidates.Length)];
     while (tileType != 0 && forcedTiles != 0)
     {
-      tile = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformTypePrefabs[tileType]) as GameObject;
+      GameObject tile = UnityEngine.Object.Instantiate(this.platformTypePrefabs[tileType]) as GameObject;
       tile.transform.parent = container.transform;
       if (tileType == 1)
       {
@@ -578,36 +568,35 @@ public class PlatformGenerator : MonoBehaviour
       }
       Vector2 tilePos = platformStartPos + offset;
       platformInfo.AddTileInfo((PlatformType) tileType, tilePos);
-      if ((double) tilePos.y < (double) lowestPos.y)
+      if (tilePos.y < lowestPos.y)
         lowestPos = tilePos;
-      if (!this.finalPlatform && (double) tilePos.x + (double) minRandomGenerationLength >= (double) endPos)
+      if (!this.finalPlatform && tilePos.x + minRandomGenerationLength >= endPos)
         this.finalPlatform = true;
       --tilesBeforeGap;
       int previousType = tileType;
       if (forcedTiles < 0)
-        tileType = this.finalPlatform ? 0 : (tilesBeforeGap > 0 ? this.newPlatformCandidates[UnityEngine.Random.Range(0, this.newPlatformCandidates.Length)] : (((double) UnityEngine.Random.value < (double) this.newPlatformEmptyChance || (double) offset.x >= (double) this.maxRandomContineousLength) ? 0 : this.newPlatformCandidates[UnityEngine.Random.Range(0, this.newPlatformCandidates.Length)]));
+        tileType = this.finalPlatform ? 0 : (tilesBeforeGap > 0 ? this.newPlatformCandidates[UnityEngine.Random.Range(0, this.newPlatformCandidates.Length)] : ((UnityEngine.Random.value < this.newPlatformEmptyChance || offset.x >= this.maxRandomContineousLength) ? 0 : this.newPlatformCandidates[UnityEngine.Random.Range(0, this.newPlatformCandidates.Length)]));
       else
         --forcedTiles;
       if (tileType == 0 && this.safeSlopeDownPlatform && previousType == 2)
       {
-        tileType = (double) UnityEngine.Random.value >= 0.5 ? 3 : 1;
+        tileType = UnityEngine.Random.value >= 0.5f ? 3 : 1;
         forcedTiles = 1;
       }
     }
     this.lastPlatformPos = platformStartPos + offset;
     platformInfo.platform = container;
-    platformInfo.startPos = (Vector3) platformStartPos;
-    platformInfo.endPos = (Vector3) this.lastPlatformPos;
+    platformInfo.startPos = platformStartPos;
+    platformInfo.endPos = this.lastPlatformPos;
     platformInfo.lowestPos = lowestPos;
-    this.allPlatforms.Add((object) platformInfo);
-    if ((double) lowestPos.y < (double) this.platformLowestPosInOneGeneration.y)
+    this.allPlatforms.Add(platformInfo);
+    if (lowestPos.y < this.platformLowestPosInOneGeneration.y)
       this.platformLowestPosInOneGeneration = lowestPos;
-    if ((UnityEngine.Object) this.platformItemGenerator != (UnityEngine.Object) null)
-      this.platformItemGenerator.OnPlatformGenerated(platformInfo, (float) curGameLevel.targetScore);
+    if (this.platformItemGenerator != null)
+      this.platformItemGenerator.OnPlatformGenerated(platformInfo, curGameLevel.targetScore);
     float remainingLength = minLength - offset.x;
-    if (this.finalPlatform || (double) remainingLength <= 0.0)
-      return;
-    this.GenerateRandomPlatform(remainingLength);
+    if (!this.finalPlatform && remainingLength > 0)
+      this.GenerateRandomPlatform(remainingLength);
   }
 
   private void GenerateDangerPlatform()
@@ -615,13 +604,12 @@ public class PlatformGenerator : MonoBehaviour
     GameLevelInfo curGameLevel = this.gameLevelManager.GetCurGameLevel();
     PlatformInfo platformInfo = new PlatformInfo();
     Vector2 platformStartPos = this.lastPlatformPos + this.newPlatformPosOffset + new Vector2(Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetXVar.x, this.newPlatformPosOffsetXVar.y)), Mathf.Round(UnityEngine.Random.Range(this.newPlatformPosOffsetYVar.x, this.newPlatformPosOffsetYVar.y)));
-    GameObject container = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformContainerPrefabs) as GameObject;
-    ((UnityEngine.Object) container).name = "Platform " + (object) (this.allPlatforms.length + 1) + " (Danger)";
+    GameObject container = UnityEngine.Object.Instantiate(this.platformContainerPrefabs) as GameObject;
+    container.name = "Platform " + (this.allPlatforms.length + 1) + " (Danger)";
     container.transform.parent = this.transform;
     container.transform.localPosition = new Vector3(platformStartPos.x, platformStartPos.y, 0.0f);
-    float endPos = (double) curGameLevel.targetScore <= 0.0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
+    float endPos = curGameLevel.targetScore <= 0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
     Vector2 lowestPos = platformStartPos;
-    GameObject tile = (GameObject) null;
     Vector2 offset = new Vector2(0.0f, 0.0f);
     Vector2 firstStep = new Vector2(6f, 0.0f);
     DangerPlatformPattern[] pattern = this.dangerPlatformCandidates[UnityEngine.Random.Range(0, this.dangerPlatformCandidates.length)] as DangerPlatformPattern[];
@@ -631,18 +619,18 @@ public class PlatformGenerator : MonoBehaviour
       for (int index = 0; index < pattern.Length && !this.finalPlatform; ++index)
       {
         DangerPlatformPattern step = pattern[index];
-        tile = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformTypePrefabs[(int) step.type]) as GameObject;
+        GameObject tile = UnityEngine.Object.Instantiate(this.platformTypePrefabs[(int) step.type]) as GameObject;
         tile.transform.parent = container.transform;
         if (repeat == 0 && index == 0)
           offset += firstStep;
         else
           offset += step.offset;
-        tile.transform.localPosition = (Vector3) offset;
+        tile.transform.localPosition = offset;
         Vector2 tilePos = platformStartPos + offset;
         platformInfo.AddTileInfo(step.type, tilePos);
-        if ((double) tilePos.y < (double) lowestPos.y)
+        if (tilePos.y < lowestPos.y)
           lowestPos = tilePos;
-        if (!this.finalPlatform && (double) tilePos.x + (double) minRandomGenerationLength >= (double) endPos)
+        if (!this.finalPlatform && tilePos.x + minRandomGenerationLength >= endPos)
         {
           this.finalPlatform = true;
           break;
@@ -651,36 +639,33 @@ public class PlatformGenerator : MonoBehaviour
     }
     this.lastPlatformPos = platformStartPos + offset;
     platformInfo.platform = container;
-    platformInfo.startPos = (Vector3) platformStartPos;
-    platformInfo.endPos = (Vector3) this.lastPlatformPos;
+    platformInfo.startPos = platformStartPos;
+    platformInfo.endPos = this.lastPlatformPos;
     platformInfo.lowestPos = lowestPos;
     platformInfo.dangerType = (curGameLevel.difficulty != GameDifficulty.Easy ? (curGameLevel.difficulty != GameDifficulty.Normal ? 3000 : 2000) : 1000) + this.MapDangerPatternToInt(curGameLevel.difficulty, pattern) * 100 + Mathf.Clamp(repeatCount, 0, 9) * 10 + Mathf.Clamp(pattern.Length, 0, 9);
-    this.allPlatforms.Add((object) platformInfo);
-    if ((double) lowestPos.y < (double) this.platformLowestPosInOneGeneration.y)
+    this.allPlatforms.Add(platformInfo);
+    if (lowestPos.y < this.platformLowestPosInOneGeneration.y)
       this.platformLowestPosInOneGeneration = lowestPos;
-    if (!((UnityEngine.Object) this.platformItemGenerator != (UnityEngine.Object) null))
-      return;
-    this.platformItemGenerator.OnPlatformGenerated(platformInfo, (float) curGameLevel.targetScore);
+    if (this.platformItemGenerator != null)
+      this.platformItemGenerator.OnPlatformGenerated(platformInfo, curGameLevel.targetScore);
   }
 
-  private void GenerateSafePlatform(Vector2 newPos, int tileCount)
+  private void GenerateSafePlatform(Vector2 startPos, int tileCount)
   {
     GameLevelInfo curGameLevel = this.gameLevelManager.GetCurGameLevel();
     PlatformInfo platformInfo = new PlatformInfo();
-    Vector2 startPos = newPos;
-    GameObject container = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformContainerPrefabs) as GameObject;
-    ((UnityEngine.Object) container).name = "Platform " + (object) (this.allPlatforms.length + 1) + " (Safe)";
+    GameObject container = UnityEngine.Object.Instantiate(this.platformContainerPrefabs) as GameObject;
+    container.name = "Platform " + (this.allPlatforms.length + 1) + " (Safe)";
     container.transform.parent = this.transform;
     container.transform.localPosition = new Vector3(startPos.x, startPos.y, 0.0f);
     Vector2 step = new Vector2(6f, 0.0f);
-    float endPos = (double) curGameLevel.targetScore <= 0.0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
+    float endPos = curGameLevel.targetScore <= 0 ? curGameLevel.checkPoint + this.gameLogic.matchStartPoint.x : curGameLevel.targetScore + this.gameLogic.matchStartPoint.x;
     Vector2 lowestPos = startPos;
-    int count = (int) (tileCount > 0 ? (float) tileCount : (endPos - startPos.x) / step.x + 4f);
-    GameObject tile = (GameObject) null;
+    int count = (int) (tileCount > 0 ? tileCount : (endPos - startPos.x) / step.x + 4f);
     Vector2 offset = new Vector2(0.0f, 0.0f);
     for (int index = 0; index < count; ++index)
     {
-      tile = UnityEngine.Object.Instantiate((UnityEngine.Object) this.platformTypePrefabs[1]) as GameObject;
+      GameObject tile = UnityEngine.Object.Instantiate(this.platformTypePrefabs[1]) as GameObject;
       tile.transform.parent = container.transform;
       offset += step;
       tile.transform.localPosition = offset;
@@ -690,13 +675,12 @@ public class PlatformGenerator : MonoBehaviour
       this.gameLogic.AddGameItem(GameItem.MatchEnd, new Vector2(endPos, startPos.y + offset.y));
     this.lastPlatformPos = startPos + offset;
     platformInfo.platform = container;
-    platformInfo.startPos = (Vector3) startPos;
-    platformInfo.endPos = (Vector3) this.lastPlatformPos;
+    platformInfo.startPos = startPos;
+    platformInfo.endPos = this.lastPlatformPos;
     platformInfo.lowestPos = lowestPos;
-    this.allPlatforms.Add((object) platformInfo);
-    if ((double) lowestPos.y >= (double) this.platformLowestPosInOneGeneration.y)
-      return;
-    this.platformLowestPosInOneGeneration = lowestPos;
+    this.allPlatforms.Add(platformInfo);
+    if (lowestPos.y < this.platformLowestPosInOneGeneration.y)
+      this.platformLowestPosInOneGeneration = lowestPos;
   }
 
   private void ConnectPlatforms(float fromPos)
@@ -704,15 +688,15 @@ public class PlatformGenerator : MonoBehaviour
     for (int index = 0; index < this.allPlatforms.length; ++index)
     {
       PlatformInfo platformInfo = this.allPlatforms[index] as PlatformInfo;
-      if (platformInfo.platform.active && (UnityEngine.Object) platformInfo.bridge == (UnityEngine.Object) null && ((double) platformInfo.startPos.x >= (double) fromPos || platformInfo.dangerType > 0))
+      if (platformInfo.platform.active && platformInfo.bridge == null && (platformInfo.startPos.x >= fromPos || platformInfo.dangerType > 0))
       {
         Vector2 from;
         if (index == 0)
           from = this.gameLogic.platformStartPoint;
         else
-          from = (Vector2) (this.allPlatforms[index - 1] as PlatformInfo).endPos;
+          from = (this.allPlatforms[index - 1] as PlatformInfo).endPos;
         Vector2 to = (Vector2) platformInfo.startPos + this.DangerTileOffset(platformInfo, 0);
-        platformInfo.bridge = this.CreateBridge(from, to, ((UnityEngine.Object) platformInfo.platform).name, this.transform);
+        platformInfo.bridge = this.CreateBridge(from, to, platformInfo.platform.name, this.transform);
         if (platformInfo.dangerType > 0)
         {
           platformInfo.subbridges = new GameObject[platformInfo.tiles.length - 1];
@@ -732,11 +716,11 @@ public class PlatformGenerator : MonoBehaviour
               {
                 PlatformTileInfo fromInfo = platformInfo.tiles[fromTile] as PlatformTileInfo;
                 PlatformTileInfo toInfo = platformInfo.tiles[toTile] as PlatformTileInfo;
-                if ((double) toInfo.pos.x >= (double) fromPos)
+                if (toInfo.pos.x >= fromPos)
                 {
                   from = fromInfo.pos;
                   to = toInfo.pos + this.DangerTileOffset(platformInfo, toTile);
-                  platformInfo.subbridges[bridgeIndex] = this.CreateBridge(from, to, "Tile " + (object) toTile, platformInfo.platform.transform);
+                  platformInfo.subbridges[bridgeIndex] = this.CreateBridge(from, to, "Tile " + toTile, platformInfo.platform.transform);
                   ++bridgeIndex;
                 }
               }
@@ -758,17 +742,17 @@ public class PlatformGenerator : MonoBehaviour
   {
     float magnitude = (to - from).magnitude;
     Vector2 direction = to - from;
-    float angle = Vector2.Angle(Vector2.right, direction) * ((double) direction.y < 0.0 ? -1f : 1f);
+    float angle = Vector2.Angle(Vector2.right, direction) * (direction.y < 0 ? -1f : 1f);
     GameObject gameObject = new GameObject(prefix + "(bridge)");
     gameObject.transform.parent = parent;
     BoxCollider boxCollider = gameObject.AddComponent("BoxCollider") as BoxCollider;
-    ((Collider) boxCollider).isTrigger = false;
+    boxCollider.isTrigger = false;
     boxCollider.size = new Vector3(magnitude, 0.2f, 6f);
-    boxCollider.center = new Vector3((float) -magnitude * 0.5f, -0.1f, 0.0f);
+    boxCollider.center = new Vector3(-magnitude * 0.5f, -0.1f, 0.0f);
     gameObject.transform.localEulerAngles = Vector3.zero;
     gameObject.transform.Rotate(new Vector3(0.0f, 0.0f, angle));
     Vector2 localPos = to - (Vector2) parent.localPosition;
-    gameObject.transform.localPosition = (Vector3) localPos;
+    gameObject.transform.localPosition = localPos;
     return gameObject;
   }
 
@@ -777,7 +761,7 @@ public class PlatformGenerator : MonoBehaviour
     if (info.dangerType <= 0)
       return new Vector2();
     PlatformTileInfo tileInfo = info.tiles[tile] as PlatformTileInfo;
-    return new Vector2((float) ((tile == 0 ? 0 : 1) * -6), (float) (tileInfo.type == PlatformType.SlopeUp ? -2 : (tileInfo.type == PlatformType.SlopeDown ? 2 : 0)));
+    return new Vector2(tile == 0 ? 0 : -6, tileInfo.type == PlatformType.SlopeUp ? -2 : (tileInfo.type == PlatformType.SlopeDown ? 2 : 0));
   }
 
   private int MapDangerPatternToInt(GameDifficulty diff, DangerPlatformPattern[] pattern)
@@ -785,39 +769,35 @@ public class PlatformGenerator : MonoBehaviour
     Array array = new Array();
     if (diff == GameDifficulty.Easy)
     {
-      array.Add((object) this.dangerPlatformPatternEasy1);
-      array.Add((object) this.dangerPlatformPatternEasy2);
-      array.Add((object) this.dangerPlatformPatternEasy3);
-      array.Add((object) this.dangerPlatformPatternEasy4);
+      array.Add(this.dangerPlatformPatternEasy1);
+      array.Add(this.dangerPlatformPatternEasy2);
+      array.Add(this.dangerPlatformPatternEasy3);
+      array.Add(this.dangerPlatformPatternEasy4);
     }
     else if (diff == GameDifficulty.Normal)
     {
-      array.Add((object) this.dangerPlatformPatternNormal1);
-      array.Add((object) this.dangerPlatformPatternNormal2);
-      array.Add((object) this.dangerPlatformPatternNormal3);
-      array.Add((object) this.dangerPlatformPatternNormal4);
+      array.Add(this.dangerPlatformPatternNormal1);
+      array.Add(this.dangerPlatformPatternNormal2);
+      array.Add(this.dangerPlatformPatternNormal3);
+      array.Add(this.dangerPlatformPatternNormal4);
     }
     else
     {
-      array.Add((object) this.dangerPlatformPatternHard1);
-      array.Add((object) this.dangerPlatformPatternHard2);
-      array.Add((object) this.dangerPlatformPatternHard3);
-      array.Add((object) this.dangerPlatformPatternHard4);
-      array.Add((object) this.dangerPlatformPatternHard5);
+      array.Add(this.dangerPlatformPatternHard1);
+      array.Add(this.dangerPlatformPatternHard2);
+      array.Add(this.dangerPlatformPatternHard3);
+      array.Add(this.dangerPlatformPatternHard4);
+      array.Add(this.dangerPlatformPatternHard5);
     }
-    int num = 0;
+    int patternIndex = 0;
     for (int index = 0; index < array.length; ++index)
     {
-      if (RuntimeServices.EqualityOperator(array[index], (object) pattern))
+      if (RuntimeServices.EqualityOperator(array[index], pattern))
       {
-        num = index;
+        patternIndex = index;
         break;
       }
     }
-    return num;
-  }
-
-  public virtual void Main()
-  {
+    return patternIndex;
   }
 }
