@@ -168,18 +168,18 @@ public class GameLevelManager : MonoBehaviour {
 		lines[2] = "lastlevel=" + m_continueGameLevel.difficulty + "|" + m_continueGameLevel.level;
 
 		
-		int num = 0;
-		int diff1 = 0, level1 = 0, status = 0;
+		int levelIndex = 0;
+		int diff = 0, level = 0, status = 0;
 		GameLevelInfo info = null;
-		for (diff1 = 0; diff1 < m_gameLevel.length; ++diff1)
+		for (diff = 0; diff < m_gameLevel.length; ++diff)
 		{
-			int numLevel = (m_gameLevel[diff1] as Array).length;
-			for (level1 = 0; level1 < numLevel; ++level1)
+			int numLevel = (m_gameLevel[diff] as Array).length;
+			for (level = 0; level < numLevel; ++level)
 			{
-				info = (m_gameLevel[diff1] as Array)[level1] as GameLevelInfo;
+				info = (m_gameLevel[diff] as Array)[level] as GameLevelInfo;
 				status = (int)info.status;
 				
-				lines[3 + num] = "levelstatus="
+				lines[3 + levelIndex] = "levelstatus="
 					+ info.difficulty + "|"
 					+ info.level + "|"
 					+ status + "|"
@@ -188,7 +188,7 @@ public class GameLevelManager : MonoBehaviour {
 					+ info.bestScore + "|"
 					+ info.dressUnlocked;
 				
-				++num;
+				++levelIndex;
 			}
 		}
 		
@@ -219,7 +219,7 @@ public class GameLevelManager : MonoBehaviour {
 		else if(new_lv >= (levels[(int)m_curGameLevel.difficulty] as Array).length)
 		{
 			new_lv = 0;
-			new_diff = (GameDifficulty)Mathf.Min(2/*Normal & Hard*/, (int)m_curGameLevel.difficulty + 1);
+			new_diff = (GameDifficulty)Mathf.Min((int)GameDifficulty.Hard, (int)m_curGameLevel.difficulty + 1);
 		}
 		
 		m_continueGameLevel = (levels[(int)new_diff] as Array)[new_lv] as GameLevelInfo;
@@ -299,13 +299,13 @@ public class GameLevelManager : MonoBehaviour {
 		Array levels = GetGameLevel();
 		
 		// Compute how many levels completed from start
-		int numComplete4 = 0;
+		int numComplete = 0;
 		for (int l = 0; l < (levels[(int)GameDifficulty.Easy] as Array).length; ++l)
 		{
 			info = (levels[(int)GameDifficulty.Easy] as Array)[l] as GameLevelInfo;
 			if(info.status == GameLevelStatus.Complete)
 			{
-				++numComplete4;
+				++numComplete;
 				continue;
 			} else {
 				break;
@@ -317,11 +317,11 @@ public class GameLevelManager : MonoBehaviour {
 		m_isAbilityDoubleJumpEnabled = false;
 		
 		// Reset Speed Up
-		if(numComplete4 >= GameConstants.KPowerUpSpeedUpLevel)
+		if(numComplete >= GameConstants.KPowerUpSpeedUpLevel)
 			m_isAbilitySpeedUpEnabled = true;
 		
 		// Reset double jump
-		if(numComplete4 >= GameConstants.KPowerUpDoubleJumpLevel)
+		if(numComplete >= GameConstants.KPowerUpDoubleJumpLevel)
 			m_isAbilityDoubleJumpEnabled = true;
 	}
 	
@@ -564,7 +564,7 @@ public class GameLevelManager : MonoBehaviour {
 		info.level = level;
 		info.status = status;
 		info.targetScore = targetScore;
-		info.targetTime = (targetScore <= 0 ? -1 : (int)Mathf.Round(((float)targetScore)/15f) + 30);
+		info.targetTime = (targetScore <= 0 ? -1 : (int)Mathf.Round(targetScore/15f) + 30);
 		if(status == GameLevelStatus.Complete)
 		{
 			info.bestScore = UnityEngine.Random.Range(10000,15000);
