@@ -1,5 +1,3 @@
-#pragma warning disable 168
-#pragma warning disable 219
 using System;
 using UnityEngine;
 
@@ -37,13 +35,9 @@ public class CircularMenuLayout : MonoBehaviour
 
 	private TouchGestureDetector gesture;
 
-	public CircularMenuLayout()
-	{
-	}
-
 	public virtual void Awake()
 	{
-		gesture = (TouchGestureDetector)GetComponent(typeof(TouchGestureDetector));
+		gesture = GetComponent(typeof(TouchGestureDetector)) as TouchGestureDetector;
 	}
 
 	public virtual void Init(Rect bound, int count, Vector2 center, float radius, bool autoSelect)
@@ -57,18 +51,18 @@ public class CircularMenuLayout : MonoBehaviour
 
 	public virtual void SetItemCount(int count)
 	{
-		if (!((object)items == (object)null) && count == items.Length)
+		if (items != null && count == items.Length)
 		{
 			return;
 		}
 		items = new CircularMenuLayoutItem[count];
-		for (int i = 0; i < count; i = checked(i + 1))
+		for (int i = 0; i < count; i++)
 		{
 			items[i] = new CircularMenuLayoutItem();
 		}
 		curItem = -1;
 		pressed = false;
-		itemInterval = 360f / (float)count;
+		itemInterval = 360f / count;
 		scrollDegree = 0;
 		targetScrollDegree = scrollDegree;
 		autoScroll = false;
@@ -85,7 +79,7 @@ public class CircularMenuLayout : MonoBehaviour
 		if (curItem != cur)
 		{
 			curItem = cur;
-			targetScrollDegree = (float)checked(0 - curItem) * itemInterval;
+			targetScrollDegree = -curItem * itemInterval;
 			autoScroll = true;
 		}
 	}
@@ -97,10 +91,8 @@ public class CircularMenuLayout : MonoBehaviour
 
 	public virtual void Update()
 	{
-		Vector2 pos;
-		pos = (Vector2)Input.mousePosition;
-		Vector2 touchPos;
-		touchPos = new Vector2(pos.x, (float)Screen.height - pos.y);
+		Vector2 pos = Input.mousePosition;
+		Vector2 touchPos = new Vector2(pos.x, Screen.height - pos.y);
 		if (Input.GetMouseButtonDown(0))
 		{
 			if (bound.Contains(touchPos))
@@ -122,11 +114,10 @@ public class CircularMenuLayout : MonoBehaviour
 		{
 			if (pressed)
 			{
-				float degree;
-				degree = (touchBeginScrollDegree + Point2Degree(pos) - touchBeginDegree) % 360;
+				float degree = (touchBeginScrollDegree + Point2Degree(pos) - touchBeginDegree) % 360;
 				if (!dragBegin)
 				{
-					if (!(Mathf.Abs(degree - scrollDegree) < 2))
+					if (Mathf.Abs(degree - scrollDegree) >= 2)
 					{
 						dragBegin = true;
 						scrollDegree = degree;
@@ -152,29 +143,28 @@ public class CircularMenuLayout : MonoBehaviour
 				{
 					if (autoSelect)
 					{
-						Vector2 intense;
-						intense = default(Vector2);
+						Vector2 intense = default(Vector2);
 						if (gesture != null)
 						{
 							intense = gesture.GetFlyGestureIntense();
 						}
-						if (!(Mathf.Abs(intense.x) < 1000))
+						if (Mathf.Abs(intense.x) >= 1000)
 						{
-							curItem = checked(curItem + ((!(intense.x <= 0)) ? (-1) : 1));
+							curItem = curItem + ((intense.x <= 0) ? 1 : (-1));
 							if (curItem >= items.Length)
 							{
-								curItem = checked(curItem - items.Length);
+								curItem = curItem - items.Length;
 							}
 							else if (curItem < 0)
 							{
-								curItem = checked(items.Length + curItem);
+								curItem = items.Length + curItem;
 							}
 							SendMessage("CircularMenuLayout_OnSelChanged", null, SendMessageOptions.DontRequireReceiver);
 						}
-						targetScrollDegree = (float)checked(0 - curItem) * itemInterval;
-						if (!(Mathf.Abs(targetScrollDegree - scrollDegree) <= 180))
+						targetScrollDegree = -curItem * itemInterval;
+						if (Mathf.Abs(targetScrollDegree - scrollDegree) > 180)
 						{
-							targetScrollDegree = ((!(0 <= scrollDegree)) ? (targetScrollDegree - 360) : (360f + targetScrollDegree));
+							targetScrollDegree = ((0 <= scrollDegree) ? (360f + targetScrollDegree) : (targetScrollDegree - 360));
 						}
 						autoScroll = true;
 					}
@@ -188,7 +178,7 @@ public class CircularMenuLayout : MonoBehaviour
 		}
 		if (autoScroll && targetScrollDegree != scrollDegree)
 		{
-			if (!(Mathf.Abs(targetScrollDegree - scrollDegree) <= 0.15f))
+			if (Mathf.Abs(targetScrollDegree - scrollDegree) > 0.15f)
 			{
 				scrollDegree = Mathf.Lerp(scrollDegree, targetScrollDegree, Time.deltaTime * 8);
 			}
@@ -207,23 +197,18 @@ public class CircularMenuLayout : MonoBehaviour
 		{
 			return;
 		}
-		for (int i = 0; i < items.Length; i = checked(i + 1))
+		for (int i = 0; i < items.Length; i++)
 		{
-			float degree;
-			degree = scrollDegree + (float)i * itemInterval;
-			float rad;
-			rad = degree * 0.017453292f;
-			Vector2 _pos;
-			_pos = center + new Vector2(radius * Mathf.Cos(rad), radius * Mathf.Sin(rad));
-			CircularMenuLayoutItem item;
-			item = items[i];
+			float degree = scrollDegree + i * itemInterval;
+			float rad = degree * Mathf.Deg2Rad;
+			Vector2 itemPos = center + new Vector2(radius * Mathf.Cos(rad), radius * Mathf.Sin(rad));
+			CircularMenuLayoutItem item = items[i];
 			item.SetDegree(degree);
-			item.SetPos(_pos);
+			item.SetPos(itemPos);
 		}
 		if (autoSelect)
 		{
-			int previous;
-			previous = curItem;
+			int previous = curItem;
 			curItem = FindCurSel();
 			if (previous != curItem)
 			{
@@ -235,31 +220,24 @@ public class CircularMenuLayout : MonoBehaviour
 
 	private int FindCurSel()
 	{
-		int best;
-		best = -1;
-		float curDeg;
-		curDeg = 0;
-		float _degree;
-		_degree = default(float);
-		float minDelta;
-		minDelta = float.PositiveInfinity;
-		for (int i = 0; i < items.Length; i = checked(i + 1))
+		int best = -1;
+		float curDeg = 0;
+		float minDelta = float.PositiveInfinity;
+		for (int i = 0; i < items.Length; i++)
 		{
-			CircularMenuLayoutItem item;
-			item = items[i];
-			_degree = item.GetDegree() % 360;
-			if (!(_degree <= 180))
+			float delta = items[i].GetDegree() % 360;
+			if (delta > 180)
 			{
-				_degree = _degree - 360;
+				delta = delta - 360;
 			}
-			else if (!(_degree >= -180))
+			else if (delta < -180)
 			{
-				_degree = 360f + _degree;
+				delta = 360f + delta;
 			}
-			_degree = Mathf.Abs(_degree - curDeg);
-			if (!(_degree >= minDelta))
+			delta = Mathf.Abs(delta - curDeg);
+			if (delta < minDelta)
 			{
-				minDelta = _degree;
+				minDelta = delta;
 				best = i;
 			}
 		}
@@ -268,9 +246,8 @@ public class CircularMenuLayout : MonoBehaviour
 
 	private float Point2Degree(Vector2 pos)
 	{
-		float angle;
-		angle = Mathf.Abs(Vector2.Angle(pos - center, Vector2.up));
-		if (!(pos.x >= center.x))
+		float angle = Mathf.Abs(Vector2.Angle(pos - center, Vector2.up));
+		if (pos.x < center.x)
 		{
 			angle = -angle;
 		}
