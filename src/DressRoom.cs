@@ -1,5 +1,3 @@
-#pragma warning disable 168
-#pragma warning disable 219
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,50 +25,35 @@ public class DressRoom : MonoBehaviour
 
 	private bool ipad;
 
-	public DressRoom()
-	{
-	}
-
 	public virtual void Awake()
 	{
-		Camera cam;
-		cam = transform.Find("Camera").camera;
-		cam.fieldOfView = ((!ipad) ? 45f : 50f);
+		transform.Find("Camera").camera.fieldOfView = (ipad ? 50f : 45f);
 	}
 
 	public virtual IEnumerator Start()
 	{
-		float screenScale;
-		screenScale = ((Utils.GetScreenResProfile() != GameConstants.KScreenRes320480) ? 1f : 0.67f);
+		float screenScale = ((Utils.GetScreenResProfile() != GameConstants.KScreenRes320480) ? 1f : 0.67f);
 		dressAvail = (gameLogic.GetComponent(typeof(GameAddonManager)) as GameAddonManager).GetDressAvailable();
 		controls = new AnimPlane[dressAvail.Length];
 		labels = new GameObject[dressAvail.Length];
-		float interval;
-		interval = 22f / (float)checked(dressAvail.Length - 1);
-		float itemWidth;
-		itemWidth = (float)((!ipad) ? 90 : 128) * screenScale;
-		float itemHeight;
-		itemHeight = (float)((!ipad) ? 90 : 128) * screenScale;
-		float itemGap;
-		itemGap = (float)((!ipad) ? 24 : 28) * screenScale;
-		float startPosX;
-		startPosX = ((float)Screen.width - itemWidth * (float)dressAvail.Length - itemGap * (float)Mathf.Max(0, checked(dressAvail.Length - 1))) * 0.5f;
-		float posY;
-		posY = (float)Screen.height * ((!ipad) ? 0.26f : 0.27f) - itemHeight * 0.5f;
-		for (int i = 0; i < dressAvail.Length; i = checked(i + 1))
+		float interval = 22f / (dressAvail.Length - 1);
+		float itemWidth = (ipad ? 128 : 90) * screenScale;
+		float itemHeight = (ipad ? 128 : 90) * screenScale;
+		float itemGap = (ipad ? 28 : 24) * screenScale;
+		float startPosX = (Screen.width - itemWidth * dressAvail.Length - itemGap * Mathf.Max(0, dressAvail.Length - 1)) * 0.5f;
+		float posY = Screen.height * (ipad ? 0.27f : 0.26f) - itemHeight * 0.5f;
+		for (int i = 0; i < dressAvail.Length; i++)
 		{
-			GameObject item;
-			item = (GameObject)UnityEngine.Object.Instantiate(itemPrefab);
+			GameObject item = (GameObject)UnityEngine.Object.Instantiate(itemPrefab);
 			item.transform.parent = transform.Find("UI");
-			item.transform.localPosition = new Vector3(11 - (float)i * interval, 1, -1.4f);
+			item.transform.localPosition = new Vector3(11 - i * interval, 1, -1.4f);
 			item.transform.localEulerAngles = new Vector3(0, 0, 0);
 			item.transform.localScale = new Vector3(1, 1, 1);
-			string dressKey;
-			dressKey = GameConstants.KDressKeys[i];
-			SetTexture(item.transform.Find("Icon").gameObject, (!dressAvail[i]) ? texItemNotAvailable : (Resources.Load("Chicken Dress/" + dressKey + "/icon") as Texture2D));
+			string dressKey = GameConstants.KDressKeys[i];
+			SetTexture(item.transform.Find("Icon").gameObject, dressAvail[i] ? (Resources.Load("Chicken Dress/" + dressKey + "/icon") as Texture2D) : texItemNotAvailable);
 			SetTexture(item.transform.Find("Label").gameObject, Resources.Load("Chicken Dress/" + dressKey + "/name") as Texture2D);
-			controls[i] = (AnimPlane)item.transform.Find("Icon").GetComponent(typeof(AnimPlane));
-			controls[i].SetId(checked(GameConstants.KMenuDressItem + i));
+			controls[i] = item.transform.Find("Icon").GetComponent(typeof(AnimPlane)) as AnimPlane;
+			controls[i].SetId(GameConstants.KMenuDressItem + i);
 			controls[i].SetHitRect(new Rect(startPosX + (itemWidth + itemGap) * i, posY, itemWidth, itemHeight));
 			labels[i] = item.transform.Find("Label").gameObject;
 		}
@@ -79,24 +62,17 @@ public class DressRoom : MonoBehaviour
 
 	public virtual void Update()
 	{
-		Vector2 pos;
-		pos = (Vector2)Input.mousePosition;
-		pos.y = (float)Screen.height - pos.y;
-		int i;
-		i = default(int);
-		int idx;
-		idx = default(int);
-		Rect[] rect;
-		rect = new Rect[controls.Length];
-		i = 0;
-		for (; i < rect.Length; i = checked(i + 1))
+		Vector2 pos = Input.mousePosition;
+		pos.y = Screen.height - pos.y;
+		Rect[] rect = new Rect[controls.Length];
+		for (int i = 0; i < rect.Length; i++)
 		{
 			rect[i] = controls[i].GetHitRect();
 		}
 		if (Input.GetMouseButtonDown(0))
 		{
 			lastPressedControl = -1;
-			idx = Utils.HitTest(pos, rect);
+			int idx = Utils.HitTest(pos, rect);
 			if (idx >= 0)
 			{
 				lastPressedControl = idx;
@@ -108,7 +84,7 @@ public class DressRoom : MonoBehaviour
 		{
 			if (lastPressedControl >= 0)
 			{
-				idx = Utils.HitTest(pos, rect);
+				int idx = Utils.HitTest(pos, rect);
 				if (idx == lastPressedControl)
 				{
 					ExecuteMenu(lastPressedControl);
@@ -124,17 +100,14 @@ public class DressRoom : MonoBehaviour
 
 	private void ExecuteMenu(int idx)
 	{
-		bool abort;
-		abort = false;
-		int id;
-		id = controls[idx].GetId();
-		if (id >= GameConstants.KMenuDressItem && id < checked(GameConstants.KMenuDressItem + GameConstants.KDressCount))
+		bool abort = false;
+		int id = controls[idx].GetId();
+		if (id >= GameConstants.KMenuDressItem && id < GameConstants.KMenuDressItem + GameConstants.KDressCount)
 		{
-			int dress;
-			dress = checked(id - GameConstants.KMenuDressItem);
+			int dress = id - GameConstants.KMenuDressItem;
 			if (!dressAvail[dress])
 			{
-				AndroidPlugin.ShowMessageDialog(checked(GameConstants.KMsgHowToUnlockDress + dress));
+				AndroidPlugin.ShowMessageDialog(GameConstants.KMsgHowToUnlockDress + dress);
 				abort = true;
 			}
 		}
@@ -147,12 +120,12 @@ public class DressRoom : MonoBehaviour
 	private IEnumerator StartEntryAnimation()
 	{
 		HighlightItem(gameLogic.GetCurDress());
-		for (int i = 0; i < controls.Length; i = checked(i + 1))
+		for (int i = 0; i < controls.Length; i++)
 		{
 			controls[i].SetRotate(0, -90);
 		}
 		yield return new WaitForSeconds(0.8f);
-		for (int i = 0; i < controls.Length; i = checked(i + 1))
+		for (int i = 0; i < controls.Length; i++)
 		{
 			yield return new WaitForSeconds(0.2f);
 			controls[i].Rotate(0, -90, 0, 1.5f, EaseMotionEffect.Elastic, 0, WrapMode.Default);
@@ -170,7 +143,7 @@ public class DressRoom : MonoBehaviour
 
 	private void HighlightItem(int idx)
 	{
-		for (int i = 0; i < labels.Length; i = checked(i + 1))
+		for (int i = 0; i < labels.Length; i++)
 		{
 			labels[i].renderer.material.color = ((i != idx) ? new Color(1f, 1f, 1f, 1f) : new Color(1f, 0, 0, 1f));
 		}
@@ -185,9 +158,7 @@ public class DressRoom : MonoBehaviour
 	{
 		if (changeEffectPrefab != null)
 		{
-			Vector3 pos;
-			pos = gameLogic.GetChickenController().transform.position + new Vector3(0, 0.5f, -1.5f);
-			UnityEngine.Object.Instantiate(changeEffectPrefab, pos, Quaternion.identity);
+			UnityEngine.Object.Instantiate(changeEffectPrefab, gameLogic.GetChickenController().transform.position + new Vector3(0, 0.5f, -1.5f), Quaternion.identity);
 		}
 	}
 }
