@@ -1,5 +1,3 @@
-#pragma warning disable 168
-#pragma warning disable 219
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -31,37 +29,26 @@ public class LevelMenu : MonoBehaviour
 
 	private AudioSource bgMusic;
 
-	public LevelMenu()
-	{
-	}
-
 	public virtual void Awake()
 	{
-		timer = (Timer)GetComponent(typeof(Timer));
-		bgMusic = (AudioSource)GetComponent(typeof(AudioSource));
+		timer = GetComponent(typeof(Timer)) as Timer;
+		bgMusic = GetComponent(typeof(AudioSource)) as AudioSource;
 		screenScale = ((Utils.GetScreenResProfile() != GameConstants.KScreenRes320480) ? 1f : 0.5f);
-		GameObject backUI;
-		backUI = GameObject.Find("/Animation Planes/Back");
-		GameObject diffUI;
-		diffUI = GameObject.Find("/Animation Planes/Difficulty");
-		float backPosX;
-		backPosX = GameConstants.KUIBackPosX[Utils.GetScreenResProfile()];
-		Vector3 lp;
-		lp = backUI.transform.localPosition;
-		lp.x = backPosX;
+		GameObject backUI = GameObject.Find("/Animation Planes/Back");
+		GameObject diffUI = GameObject.Find("/Animation Planes/Difficulty");
+		Vector3 lp = backUI.transform.localPosition;
+		lp.x = GameConstants.KUIBackPosX[Utils.GetScreenResProfile()];
 		backUI.transform.localPosition = lp;
-		float diffPosX;
-		diffPosX = GameConstants.KUIStageDifficultyPosX[Utils.GetScreenResProfile()];
 		lp = diffUI.transform.localPosition;
-		lp.x = diffPosX;
+		lp.x = GameConstants.KUIStageDifficultyPosX[Utils.GetScreenResProfile()];
 		diffUI.transform.localPosition = lp;
 		commands = new AnimPlane[2];
-		commands[0] = (AnimPlane)GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane));
-		commands[1] = (AnimPlane)GameObject.Find("/Animation Planes/Difficulty").GetComponent(typeof(AnimPlane));
+		commands[0] = GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane)) as AnimPlane;
+		commands[1] = GameObject.Find("/Animation Planes/Difficulty").GetComponent(typeof(AnimPlane)) as AnimPlane;
 		commands[0].SetId(GameConstants.KMenuBack);
-		commands[0].SetHitRect(Utils.Map3DPlaneTo2D(commands[0].gameObject, GameObject.Find("/Animation Planes/Back"), (float)160 * screenScale, (float)80 * screenScale));
+		commands[0].SetHitRect(Utils.Map3DPlaneTo2D(commands[0].gameObject, GameObject.Find("/Animation Planes/Back"), 160 * screenScale, 80 * screenScale));
 		commands[1].SetId(GameConstants.KMenuDifficultyEasy);
-		commands[1].SetHitRect(Utils.Map3DPlaneTo2D(commands[1].gameObject, (float)209 * screenScale, (float)159 * screenScale));
+		commands[1].SetHitRect(Utils.Map3DPlaneTo2D(commands[1].gameObject, 209 * screenScale, 159 * screenScale));
 	}
 
 	public virtual void Start()
@@ -79,8 +66,7 @@ public class LevelMenu : MonoBehaviour
 		{
 			timer.Reset();
 		}
-		GameLevelInfo curLevel;
-		curLevel = gameLevelManager.GetContinueGameLevel();
+		GameLevelInfo curLevel = gameLevelManager.GetContinueGameLevel();
 		SetDifficultyAndLevel((int)curLevel.difficulty, curLevel.level, false);
 		nextScene = -1;
 		screenEffect.FlashOff("black", 0.5f);
@@ -88,24 +74,17 @@ public class LevelMenu : MonoBehaviour
 
 	public virtual void Update()
 	{
-		Vector2 pos;
-		pos = (Vector2)Input.mousePosition;
-		pos.y = (float)Screen.height - pos.y;
-		int i;
-		i = default(int);
-		int idx;
-		idx = default(int);
-		Rect[] rect;
-		rect = new Rect[commands.Length];
-		i = 0;
-		for (; i < rect.Length; i = checked(i + 1))
+		Vector2 pos = Input.mousePosition;
+		pos.y = Screen.height - pos.y;
+		Rect[] rect = new Rect[commands.Length];
+		for (int i = 0; i < rect.Length; i++)
 		{
 			rect[i] = commands[i].GetHitRect();
 		}
 		if (Input.GetMouseButtonDown(0))
 		{
 			lastPressedControl = -1;
-			idx = Utils.HitTest(pos, rect);
+			int idx = Utils.HitTest(pos, rect);
 			if (idx >= 0)
 			{
 				lastPressedControl = idx;
@@ -117,7 +96,7 @@ public class LevelMenu : MonoBehaviour
 		{
 			if (lastPressedControl >= 0)
 			{
-				idx = Utils.HitTest(pos, rect);
+				int idx = Utils.HitTest(pos, rect);
 				if (idx == lastPressedControl)
 				{
 					ExecuteMenu(lastPressedControl);
@@ -160,26 +139,25 @@ public class LevelMenu : MonoBehaviour
 
 	private void ExecuteMenu(int idx)
 	{
-		int id;
-		id = commands[idx].GetId();
+		int id = commands[idx].GetId();
 		if (id == GameConstants.KMenuBack)
 		{
 			GotoScene(GameConstants.KScreenStage);
 		}
 		else if (id >= GameConstants.KMenuDifficultyEasy && id <= GameConstants.KMenuDifficultySurvival)
 		{
-			id = checked(id + 1);
+			id = id + 1;
 			if (id > GameConstants.KMenuDifficultySurvival)
 			{
 				id = GameConstants.KMenuDifficultyEasy;
 			}
-			SetDifficultyAndLevel(checked(id - GameConstants.KMenuDifficultyEasy), 0, true);
+			SetDifficultyAndLevel(id - GameConstants.KMenuDifficultyEasy, 0, true);
 		}
 	}
 
 	private void SetDifficultyAndLevel(int diff, int level, bool anim)
 	{
-		commands[1].SetId(checked(diff + GameConstants.KMenuDifficultyEasy));
+		commands[1].SetId(diff + GameConstants.KMenuDifficultyEasy);
 		commands[1].SetImage(texDifficulty[diff]);
 		levelSelector.SetDifficulty((GameDifficulty)diff, level, anim);
 	}
@@ -202,8 +180,6 @@ public class LevelMenu : MonoBehaviour
 		{
 			screenEffect.ShowInfoLoading();
 		}
-		AsyncOperation loadTask;
-		loadTask = Application.LoadLevelAsync(nextScene);
-		yield return loadTask;
+		yield return Application.LoadLevelAsync(nextScene);
 	}
 }
