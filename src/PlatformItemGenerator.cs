@@ -172,10 +172,9 @@ public class PlatformItemGenerator : MonoBehaviour {
 	}
 	
 	private void GenerateOneItemOnPlatforms(ItemDistributionInfo dinfo, Array ptiles, float totalLength) {
-		int matchIndex;
 		int guessIndex = 0;
 		int finalIndex;
-		for (matchIndex = 0; matchIndex < ptiles.length; ++matchIndex) {
+		for (int matchIndex = 0; matchIndex < ptiles.length; ++matchIndex) {
 			guessIndex = matchIndex;
 			PlatformTileInfo tinfo = ptiles[matchIndex] as PlatformTileInfo;
 			float pos = (tinfo.pos.x - gameLogic.platformStartPoint.x) / totalLength;
@@ -193,10 +192,10 @@ public class PlatformItemGenerator : MonoBehaviour {
 				finalIndex = guessIndex;
 		} else
 			finalIndex = guessIndex;
-		PlatformTileInfo tinfo2 = ptiles[finalIndex] as PlatformTileInfo;
+		PlatformTileInfo finalTile = ptiles[finalIndex] as PlatformTileInfo;
 		PlatformItemInfo info = new PlatformItemInfo();
 		allItems.Add(info);
-		info.pos = tinfo2.pos + new Vector2(-3, tinfo2.type == PlatformType.SlopeDown ? 2 : tinfo2.type == PlatformType.SlopeUp ? 0 : 1);
+		info.pos = finalTile.pos + new Vector2(-3, finalTile.type == PlatformType.SlopeDown ? 2 : finalTile.type == PlatformType.SlopeUp ? 0 : 1);
 		info.type = dinfo.type;
 		info.item = CreateOneItem(info);
 	}
@@ -232,8 +231,5 @@ public class PlatformItemGenerator : MonoBehaviour {
 				buffer = buffer + "<none>";
 			Debug.Log(buffer);
 		}
-	}
-	
-	public virtual void Main() {
 	}
 }
