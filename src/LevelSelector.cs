@@ -114,17 +114,17 @@ public class LevelSelector : MonoBehaviour {
 	public void OnTimer(TimerId id) {
 		if (id == TimerId.KLazyLoadDelay) {
 			UnityScript.Lang.Array all = gameLevelManager.GetGameLevel();
-			UnityScript.Lang.Array all0 = all[0] as UnityScript.Lang.Array;
-			UnityScript.Lang.Array all1 = all[1] as UnityScript.Lang.Array;
-			UnityScript.Lang.Array all2 = all[2] as UnityScript.Lang.Array;
+			UnityScript.Lang.Array easyLevels = all[(int)GameDifficulty.Easy] as UnityScript.Lang.Array;
+			UnityScript.Lang.Array normalLevels = all[(int)GameDifficulty.Normal] as UnityScript.Lang.Array;
+			UnityScript.Lang.Array hardLevels = all[(int)GameDifficulty.Hard] as UnityScript.Lang.Array;
 			int i;
 			for (i=0; i<texLevelThumb.Length; i++) {
 				if (texLevelThumb[i] == null) {
-					GameLevelInfo lvInfo2 = (GameLevelInfo)all0[Mathf.Min(all0.length-1, i)];
-					GameLevelInfo lvInfo4 = (GameLevelInfo)all1[Mathf.Min(all1.length-1, i)];
-					GameLevelInfo lvInfo6 = (GameLevelInfo)all2[Mathf.Min(all2.length-1, i)];
-					if (lvInfo2.status != GameLevelStatus.Locked || lvInfo4.status != GameLevelStatus.Locked ||
-						lvInfo6.status != GameLevelStatus.Locked)
+					GameLevelInfo easyInfo = (GameLevelInfo)easyLevels[Mathf.Min(easyLevels.length-1, i)];
+					GameLevelInfo normalInfo = (GameLevelInfo)normalLevels[Mathf.Min(normalLevels.length-1, i)];
+					GameLevelInfo hardInfo = (GameLevelInfo)hardLevels[Mathf.Min(hardLevels.length-1, i)];
+					if (easyInfo.status != GameLevelStatus.Locked || normalInfo.status != GameLevelStatus.Locked ||
+						hardInfo.status != GameLevelStatus.Locked)
 						texLevelThumb[i] = Resources.Load("Level Menu/thumb"+(i+1)) as Texture2D;
 				}
 			}
