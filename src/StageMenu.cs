@@ -29,9 +29,9 @@ public class StageMenu : MonoBehaviour {
 	private AudioSource bgMusic;
 	
 	public virtual void Awake()  {		
-		layout = (CircularMenuLayout)GetComponent(typeof(CircularMenuLayout));
-		timer = (Timer)GetComponent(typeof(Timer));
-		bgMusic = (AudioSource)GetComponent(typeof(AudioSource));
+		layout = GetComponent(typeof(CircularMenuLayout)) as CircularMenuLayout;
+		timer = GetComponent(typeof(Timer)) as Timer;
+		bgMusic = GetComponent(typeof(AudioSource)) as AudioSource;
 
 		scale = Utils.GetScreenResProfile() == GameConstants.KScreenRes320480 ? 0.5f : 1f;
 		
@@ -42,10 +42,10 @@ public class StageMenu : MonoBehaviour {
 		gameobj.transform.localPosition = posInWorld;
 		
 		layers = new AnimPlane[1];
-		selector = (AnimPlane)GameObject.Find("/Animation Planes/Selector").GetComponent(typeof(AnimPlane));
-		title = (AnimPlane)GameObject.Find("/Animation Planes/Title/Label").GetComponent(typeof(AnimPlane));
-		sky = (AnimPlane)GameObject.Find("/Animation Planes/Sky").GetComponent(typeof(AnimPlane));
-		layers[0] = (AnimPlane)GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane));
+		selector = GameObject.Find("/Animation Planes/Selector").GetComponent(typeof(AnimPlane)) as AnimPlane;
+		title = GameObject.Find("/Animation Planes/Title/Label").GetComponent(typeof(AnimPlane)) as AnimPlane;
+		sky = GameObject.Find("/Animation Planes/Sky").GetComponent(typeof(AnimPlane)) as AnimPlane;
+		layers[0] = GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane)) as AnimPlane;
 		layers[0].SetId(GameConstants.KMenuBack);
 		layers[0].SetHitRect(Utils.Map3DPlaneTo2D(layers[0].gameObject, GameObject.Find("/Animation Planes/Back"), 160 * scale, 80 * scale));
 		
