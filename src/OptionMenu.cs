@@ -19,14 +19,14 @@ private int nextScene = -1;
 private AudioSource bgMusic;
 
 public void Awake () {
-	timer = (Timer)gameObject.GetComponent(typeof(Timer));
-	bgMusic = (AudioSource)gameObject.GetComponent(typeof(AudioSource));
+	timer = gameObject.GetComponent(typeof(Timer)) as Timer;
+	bgMusic = gameObject.GetComponent(typeof(AudioSource)) as AudioSource;
 	
 	commands = new AnimPlane[4];
-	commands[0] = (AnimPlane)GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane));
-	commands[1] = (AnimPlane)GameObject.Find("/Animation Planes/Onoff Music").GetComponent(typeof(AnimPlane));
-	commands[2] = (AnimPlane)GameObject.Find("/Animation Planes/Onoff Sfx").GetComponent(typeof(AnimPlane));
-	commands[3] = (AnimPlane)GameObject.Find("/Animation Planes/Label Erase").GetComponent(typeof(AnimPlane));
+	commands[0] = GameObject.Find("/Animation Planes/Back/Label").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	commands[1] = GameObject.Find("/Animation Planes/Onoff Music").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	commands[2] = GameObject.Find("/Animation Planes/Onoff Sfx").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	commands[3] = GameObject.Find("/Animation Planes/Label Erase").GetComponent(typeof(AnimPlane)) as AnimPlane;
 	unit = (Utils.GetScreenResProfile()!=GameConstants.KScreenRes320480)?1.0f:0.5f;
 	
 	Transform t = GameObject.Find("/Animation Planes/Back").transform;
