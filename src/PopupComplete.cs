@@ -42,7 +42,7 @@ public void Show() {
 	lastScore = -1;
 	curScore = baseScore;
 	timer.AddTimer(TimerId.KMatchCompleteScoreAnim, 0.8f);
-	timer.AddTimer(TimerId.KMatchCompleteGameCenter, (!levelinfo.newBestScoreFlag)?0.5f:1.5f);
+	timer.AddTimer(TimerId.KMatchCompleteGameCenter, (levelinfo.newBestScoreFlag)?1.5f:0.5f);
 
 	
 	SetLevelNumber(levelinfo.level+1);
@@ -71,15 +71,15 @@ public void Hide() {
 }
 
 public void Awake() {
-	timer = (Timer)gameObject.GetComponent(typeof(Timer));
+	timer = gameObject.GetComponent(typeof(Timer)) as Timer;
 
 	controls = new AnimPlane[3];
-	controls[0] = (AnimPlane)transform.Find("UI/Button 1").GetComponent(typeof(AnimPlane));
-	controls[1] = (AnimPlane)transform.Find("UI/Button 2").GetComponent(typeof(AnimPlane));
-	controls[2] = (AnimPlane)transform.Find("UI/Button 3").GetComponent(typeof(AnimPlane));
-	newHighScore = (AnimPlane)transform.Find("UI/High Score").GetComponent(typeof(AnimPlane));
-	bonus = (AnimPlane)transform.Find("UI/Bonus").GetComponent(typeof(AnimPlane));
-	levelNum2 = (AnimPlane)transform.Find("UI/Level Num 2").GetComponent(typeof(AnimPlane));
+	controls[0] = transform.Find("UI/Button 1").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	controls[1] = transform.Find("UI/Button 2").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	controls[2] = transform.Find("UI/Button 3").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	newHighScore = transform.Find("UI/High Score").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	bonus = transform.Find("UI/Bonus").GetComponent(typeof(AnimPlane)) as AnimPlane;
+	levelNum2 = transform.Find("UI/Level Num 2").GetComponent(typeof(AnimPlane)) as AnimPlane;
 	float unit = (Utils.GetScreenResProfile()!=GameConstants.KScreenRes320480)?1.0f:0.67f;
 	controls[0].SetId(GameConstants.KMenuLevelMenu);
 	controls[0].SetHitRect(Utils.Map3DPlaneTo2D(controls[0].gameObject, 160*unit, 160*unit));
