@@ -110,7 +110,7 @@ public class ScrollMenuLayout : MonoBehaviour {
 		}
 		else if (Input.GetMouseButton(0)) {
 			if (pressed) {
-				float delta = touchBeginScrollPos + (!horizontal ? pt.y - touchBeginPos.y: pt.x - touchBeginPos.x);
+				float delta = touchBeginScrollPos + (horizontal ? pt.x - touchBeginPos.x : pt.y - touchBeginPos.y);
 				if (!dragBegin) {
 					if (Mathf.Abs(delta - scrollPos) >= (10 * Screen.width / 480)) {
 						dragBegin = true;
@@ -166,21 +166,19 @@ public class ScrollMenuLayout : MonoBehaviour {
 		
 		Vector2 itemCenter = horizontal ? new Vector2(bound.x + bound.width * 0.5f + scrollPos, bound.y + bound.height * 0.5f) : new Vector2(bound.x + bound.width * 0.5f, bound.y + bound.height * 0.5f + scrollPos);
 		float screenCenter = horizontal ? bound.x + bound.width * 0.5f : bound.y + bound.height * 0.5f;
-		float dist = 0.0f;
-		ScrollMenuLayoutItem item = null;
 		if (horizontal) {
 			for (int i = 0; i < items.Length; ++i) {
-				item = items[i];
+				ScrollMenuLayoutItem item = items[i];
 				item.SetPos(itemCenter + new Vector2(itemInterval * i, 0));
-				dist = Mathf.Abs(item.GetPos().x - screenCenter);
+				float dist = Mathf.Abs(item.GetPos().x - screenCenter);
 				item.SetScale(Mathf.Lerp(1, unHighlightZoomFactor, dist / itemInterval));
 			}
 		}
 		else {
 			for (int i = 0; i < items.Length; ++i) {
-				item = items[i];
+				ScrollMenuLayoutItem item = items[i];
 				item.SetPos(itemCenter + new Vector2(0, itemInterval * i));
-				dist = Mathf.Abs(item.GetPos().y - screenCenter);
+				float dist = Mathf.Abs(item.GetPos().y - screenCenter);
 				item.SetScale(Mathf.Lerp(1, unHighlightZoomFactor, dist / itemInterval));
 			}
 		}
@@ -198,11 +196,10 @@ public class ScrollMenuLayout : MonoBehaviour {
 		int cur = -1;
 		
 		float screenCenter = horizontal ? bound.x + bound.width * 0.5f : bound.y + bound.height * 0.5f;
-		float dist;
 		float minDist = Mathf.Infinity;
 		for (int i = 0; i < items.Length; ++i) {
 			ScrollMenuLayoutItem item = items[i];
-			dist = horizontal ? Mathf.Abs(item.GetPos().x - screenCenter) : Mathf.Abs(item.GetPos().y - screenCenter);
+			float dist = horizontal ? Mathf.Abs(item.GetPos().x - screenCenter) : Mathf.Abs(item.GetPos().y - screenCenter);
 			if (dist < minDist) {
 				minDist = dist;
 				cur = i;
