@@ -114,8 +114,8 @@ public class PlatformerController : MonoBehaviour {
 	/// .gameObject on that throws.
 	/// </summary>
 	public virtual void Awake() {
-		controller = (CharacterController)GetComponent(typeof(CharacterController));
-		timer = (Timer)GetComponent(typeof(Timer));
+		controller = GetComponent(typeof(CharacterController)) as CharacterController;
+		timer = GetComponent(typeof(Timer)) as Timer;
 		movement.container = this;
 		var screenRatio = 1.0f;
 		if (texSpeed != null) {
@@ -304,7 +304,7 @@ public class PlatformerController : MonoBehaviour {
 		statusLast = CharacterStatus.Normal;
 		SetStatus(CharacterStatus.NoControl);
 		
-		var playerAnim = (PlatformerPlayerAnimation)GetComponent(typeof(PlatformerPlayerAnimation));
+		var playerAnim = GetComponent(typeof(PlatformerPlayerAnimation)) as PlatformerPlayerAnimation;
 		playerAnim.ResetMovement();
 	}
 	
@@ -466,7 +466,7 @@ public class PlatformerController : MonoBehaviour {
 			matchInfo.UpdateItemProgress(-1, false);
 		}
 
-		var playerAnim = (PlatformerPlayerAnimation)GetComponent(typeof(PlatformerPlayerAnimation));
+		var playerAnim = GetComponent(typeof(PlatformerPlayerAnimation)) as PlatformerPlayerAnimation;
 		if (status == CharacterStatus.SaveLife) {
 			playerAnim.ResetMovement();
 		}
@@ -514,10 +514,10 @@ public class PlatformerController : MonoBehaviour {
 		GameObject hatGo = null;
 		
 		for (var i = 0; i < GameConstants.KDressKeys.Length; ++i) {
-			var k1 = GameConstants.KDressKeys[i];
-			var tf = transform.Find("chicken_" + k1);
+			var dressKey = GameConstants.KDressKeys[i];
+			var tf = transform.Find("chicken_" + dressKey);
 			if (tf != null) {
-				if (key == k1) {
+				if (key == dressKey) {
 					tf.gameObject.active = true;
 					hatGo = tf.gameObject;
 					dress = i;
@@ -574,7 +574,7 @@ public class PlatformerController : MonoBehaviour {
 			// Re-enables the jump input before the booster ends, so the player can jump out of it;
 			// see ApplyJumping.
 			UpdateJoystick(movement.speedModifierEnabled,
-			               !(status == CharacterStatus.AutoRunNoJump));
+			               status != CharacterStatus.AutoRunNoJump);
 		}
 	}
 
@@ -775,7 +775,7 @@ public class PlatformerController : MonoBehaviour {
 		movement.walkSpeed = 5.0f * factor;
 		movement.runSpeed = 15.0f * factor;
 		
-		var playerAnim = (PlatformerPlayerAnimation)gameObject.GetComponent(typeof(PlatformerPlayerAnimation));
+		var playerAnim = gameObject.GetComponent(typeof(PlatformerPlayerAnimation)) as PlatformerPlayerAnimation;
 		playerAnim.SetWalkAnimSpeedFactor(factor);
 		playerAnim.SetRunAnimSpeedFactor(factor);
 	}
@@ -886,7 +886,7 @@ public class PlatformerController : MonoBehaviour {
 	/// past 15 to 2.0. The booster uses 1.3, and Win uses 1.
 	/// </summary>
 	private void UpdateCameraAttributes(Vector3 speed) {
-		var camTargetAttribs = (CameraTargetAttributes)GetComponent(typeof(CameraTargetAttributes));
+		var camTargetAttribs = GetComponent(typeof(CameraTargetAttributes)) as CameraTargetAttributes;
 		if (camTargetAttribs != null) {
 			
 			var hard = false;
@@ -897,14 +897,14 @@ public class PlatformerController : MonoBehaviour {
 				if (status == CharacterStatus.AutoRunNoFallBoost) {
 					scale = hard ? 1.8f : 1.3f;
 				} else {
-					var s1 = hard ? 1.5f : 1.2f;
-					var s2 = hard ? 2.5f : 2.0f;
+					var walkScale = hard ? 1.5f : 1.2f;
+					var runScale = hard ? 2.5f : 2.0f;
 					
 					if (currentSpeed <= movement.walkSpeed) {
-						scale = Mathf.Lerp(1.0f, s1, currentSpeed / 5.0f);
+						scale = Mathf.Lerp(1.0f, walkScale, currentSpeed / 5.0f);
 					}
 					else {
-						scale = Mathf.Lerp(s1, s2, (currentSpeed - 5.0f) / 10.0f);
+						scale = Mathf.Lerp(walkScale, runScale, (currentSpeed - 5.0f) / 10.0f);
 					}
 				}
 			}
