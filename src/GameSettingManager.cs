@@ -127,7 +127,4 @@ public class GameSettingManager : MonoBehaviour {
 			loaded = true;
 		}
 	}
-	
-	public virtual void Main() {
-	}
 }

@@ -38,7 +38,4 @@ public class HomeEnd : MonoBehaviour {
 		transform.localEulerAngles = Vector3.zero;
 		transform.Rotate(new Vector3(degree, 90, 0));
 	}
-	
-	public virtual void Main() {
-	}
 }

@@ -21,7 +21,4 @@ public class ItemPickup : MonoBehaviour {
 			gameLogic.OnItemPickup(info);
 		}
 	}
-	
-	public virtual void Main() {
-	}
 }

@@ -128,7 +128,4 @@ public class LevelAttributes : MonoBehaviour {
 			mainCameraController.UpdateBoundary(bounds);
 		}
 	}
-	
-	public virtual void Main() {
-	}
 }
