@@ -12,42 +12,42 @@ public class LevelPanel {
 	private TextureLayer[] star;
 	private TextureLayer[] score;
 	private LevelSelector container;
-	private float @is;
+	private float screenScale;
 	private TextureLayer[] layers;
 	private bool layoutUpdated;
 	private bool visible;
 
-	public LevelPanel(LevelSelector container, float @is) {
+	public LevelPanel(LevelSelector container, float screenScale) {
 		this.container = container;
-		this.@is = @is;
+		this.screenScale = screenScale;
 		
 		int i;
 		
 		layers = new TextureLayer[13];
 		
-		bg               = new TextureLayer(-1, new Rect(0, 0, container.texLevelBg.width * @is                      , container.texLevelBg.height * @is                 ), container.texLevelBg);
+		bg               = new TextureLayer(-1, new Rect(0, 0, container.texLevelBg.width * screenScale                      , container.texLevelBg.height * screenScale                 ), container.texLevelBg);
 		layers[0] = bg;
-		thumb            = new TextureLayer(-1, new Rect(0, 0, container.texLevelLock.width * @is                    , container.texLevelLock.height * @is               ), container.texLevelLock);
+		thumb            = new TextureLayer(-1, new Rect(0, 0, container.texLevelLock.width * screenScale                    , container.texLevelLock.height * screenScale               ), container.texLevelLock);
 		layers[1] = thumb;
-		label            = new TextureLayer(-1, new Rect(0, 0, container.texLevelLabel.width * @is                   , container.texLevelLabel.height * @is              ), container.texLevelLabel);
+		label            = new TextureLayer(-1, new Rect(0, 0, container.texLevelLabel.width * screenScale                   , container.texLevelLabel.height * screenScale              ), container.texLevelLabel);
 		layers[2] = label;
 		number           = new TextureLayer[] { 
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0]),
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0])
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0]),
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0])
 		};
 		layers[3] = number[0];
 		layers[4] = number[1];
 		star             = new TextureLayer[3];
 		for (i=0; i<star.Length; i++) {
-			star[i]      = new TextureLayer(-1, new Rect(0, 0, container.texStar[0].width * @is                      , container.texStar[0].height * @is                 ), container.texStar[0]);
+			star[i]      = new TextureLayer(-1, new Rect(0, 0, container.texStar[0].width * screenScale                      , container.texStar[0].height * screenScale                 ), container.texStar[0]);
 			layers[5+i] = star[i];
 		}
 		score            = new TextureLayer[] { 
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0]),
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0]),
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0]),
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0]),
-		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * @is, container.texDigit[0].height * @is), container.texDigit[0])
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0]),
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0]),
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0]),
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0]),
+		                   new TextureLayer(-1, new Rect(0, 0, container.texDigit[0].width * screenScale, container.texDigit[0].height * screenScale), container.texDigit[0])
 		};
 		for (i=0; i<score.Length; i++) {
 			layers[8+i] = score[i];
@@ -124,7 +124,7 @@ public class LevelPanel {
 	}
 	
 	public void Shake() {
-		bg.Shake(true, 40*@is);
+		bg.Shake(true, 40*screenScale);
 	}
 
 	public void Animate() {
@@ -179,24 +179,24 @@ public class LevelPanel {
 			bg.SetPos(center);
 			bg.SetScale(scale);
 		}
-		thumb.SetPos(center2 + new Vector2(0, -4     )*@is*s);
+		thumb.SetPos(center2 + new Vector2(0, -4     )*screenScale*s);
 		thumb.SetScale(s);
-		label.SetPos(center2 + new Vector2(-38+(levelIdx<9 ? 0 : -23), -130)*@is*s);
+		label.SetPos(center2 + new Vector2(-38+(levelIdx<9 ? 0 : -23), -130)*screenScale*s);
 		label.SetScale(s);
 		for (i=0; i<number.Length; i++) {
-			number[i].SetPos(center2 + new Vector2(81+(levelIdx<9 ? 0 : -23) + i*(56), -134)*@is*s);
+			number[i].SetPos(center2 + new Vector2(81+(levelIdx<9 ? 0 : -23) + i*(56), -134)*screenScale*s);
 			number[i].SetScale(s);
 		}
 		for (i=0; i<star.Length; i++) {
-			star[i].SetPos(center2 + new Vector2((i-1)*(60)-90, 113)*@is*s);
+			star[i].SetPos(center2 + new Vector2((i-1)*(60)-90, 113)*screenScale*s);
 			star[i].SetScale(s);
 		}
 		for (i=0; i<score.Length; i++) {
 			if (star[0].IsVisible()) {
-				score[i].SetPos(center2 + new Vector2((i-2)*32+98, 113)*@is*s);
+				score[i].SetPos(center2 + new Vector2((i-2)*32+98, 113)*screenScale*s);
 				score[i].SetScale(s*0.5f);
 			} else {
-				score[i].SetPos(center2 + new Vector2((i-2)*48, 113)*@is*s);
+				score[i].SetPos(center2 + new Vector2((i-2)*48, 113)*screenScale*s);
 				score[i].SetScale(s*0.72f);
 			}
 		}

@@ -17,7 +17,7 @@ public class LevelSelector : MonoBehaviour {
 	private bool visible;
 	private ScrollMenuLayout layout;
 	private LevelPanel[] levels;
-	private float @is;
+	private float screenScale;
 	private GameDifficulty diff;
 	private Timer timer;
 	
@@ -50,7 +50,7 @@ public class LevelSelector : MonoBehaviour {
 	}
 	
 	public void Awake() {
-		@is = (Utils.GetScreenResProfile() != GameConstants.KScreenRes320480 ? 1f : 0.67f);
+		screenScale = (Utils.GetScreenResProfile() != GameConstants.KScreenRes320480 ? 1f : 0.67f);
 		layout = GetComponent(typeof(ScrollMenuLayout)) as ScrollMenuLayout;
 		timer = GetComponent(typeof(Timer)) as Timer;
 		
@@ -59,9 +59,9 @@ public class LevelSelector : MonoBehaviour {
 		levels = new LevelPanel[GameConstants.KMaxLevel];
 		int i;
 		for (i=0; i<levels.Length; i++) {
-			levels[i] = new LevelPanel(this, @is);
+			levels[i] = new LevelPanel(this, screenScale);
 		}
-		layout.Init(new Rect(0, Screen.height*0.39f - texLevelBg.height*0.5f*@is, Screen.width, texLevelBg.height*@is), true, levels.Length, 400*@is, 0.7f, true);
+		layout.Init(new Rect(0, Screen.height*0.39f - texLevelBg.height*0.5f*screenScale, Screen.width, texLevelBg.height*screenScale), true, levels.Length, 400*screenScale, 0.7f, true);
 	}
 
 	public void Start() {
