@@ -36,10 +36,9 @@ public class StageMenu : MonoBehaviour {
 		scale = Utils.GetScreenResProfile() == GameConstants.KScreenRes320480 ? 0.5f : 1f;
 		
 		GameObject gameobj = GameObject.Find("/Animation Planes/Back");
-		float pos = GameConstants.KUIBackPosX[Utils.GetScreenResProfile()];
-		Vector3 posInWorld = gameobj.transform.localPosition;
-		posInWorld.x = pos;
-		gameobj.transform.localPosition = posInWorld;
+		Vector3 localPos = gameobj.transform.localPosition;
+		localPos.x = GameConstants.KUIBackPosX[Utils.GetScreenResProfile()];
+		gameobj.transform.localPosition = localPos;
 		
 		layers = new AnimPlane[1];
 		selector = GameObject.Find("/Animation Planes/Selector").GetComponent(typeof(AnimPlane)) as AnimPlane;
