@@ -1,4 +1,4 @@
-// The rules the jobs rest on: saved progress, settings, the platform generator, the timer, music fades, the menu
+// The rules the features rest on: saved progress, settings, the platform generator, the timer, music fades, the menu
 // layouts and the file and hit-test helpers.
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// One test a job, through the program's own scenes and the start's commands.
+// One test a feature, through the program's own scenes and the start's commands.
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -7,7 +7,7 @@ using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
-public class JobTests {
+public class FeatureTests {
 	public static readonly string[] EasyOneComplete = {
 		"version=1.1", "neverplay=False", "lastlevel=Easy|0",
 		"levelstatus=Easy|0|2|1|3|12345|0", "levelstatus=Easy|1|1|0|0|0|0"
@@ -261,7 +261,7 @@ public class JobTests {
 		free.Start();
 		int port = ((IPEndPoint)free.LocalEndpoint).Port;
 		free.Stop();
-		string bin = Path.GetDirectoryName(typeof(JobTests).Assembly.Location);
+		string bin = Path.GetDirectoryName(typeof(FeatureTests).Assembly.Location);
 		string data = new Play(null).data;
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
 		foreach (string arg in new[] { Path.Combine(bin, "AdCheckServer.dll"), "--port", port.ToString(), "--cert", Path.Combine(data, "adcheck.pem"), "--app", app }) info.ArgumentList.Add(arg);
